@@ -1,0 +1,58 @@
+using System;
+using System.Linq.Expressions;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Core.Specifications;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Model;
+using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessageObjects;
+
+namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Specifications
+{
+    /// <summary>
+    /// An asset counts as active only when it is present and its system connection is Connected,
+    /// LimitedConnection or SecondaryConnection.
+    /// </summary>
+    internal class AssetWithActiveStateSpecification : Specification<AssetEntry>
+    {
+        private readonly QueryOperator _queryOperator;
+
+        public AssetWithActiveStateSpecification(QueryOperator queryOperator)
+        {
+            _queryOperator = queryOperator;
+        }
+
+		// Default constructor is to return active assets
+        public AssetWithActiveStateSpecification() : this(true)
+        {
+        }
+
+		/// <summary>
+		/// True selects active assets through Equal, false selects inactive ones through Unequal.
+		/// </summary>
+		public AssetWithActiveStateSpecification(bool shouldEqual) : this(shouldEqual ? QueryOperator.Equal : QueryOperator.Unequal) { }
+
+		public override Expression<Func<AssetEntry, bool>> ToExpression()
+        {
+            switch (_queryOperator)
+            {
+                case QueryOperator.Equal:
+                    return asset =>
+                        (asset.Location.AssetState.SystemConnection == SystemConnectionState.Connected ||
+                         asset.Location.AssetState.SystemConnection == SystemConnectionState.LimitedConnection ||
+                         asset.Location.AssetState.SystemConnection == SystemConnectionState.SecondaryConnection) &&
+                        asset.Location.AssetState.AssetPresence == AssetPresenceState.Present;
+                case QueryOperator.Unequal:
+                    // Unequal is the exact negation of the active condition, so it includes assets
+                    // that are connected but not present, and present but disconnected.
+                    return asset => !( //NOT ACTIVE
+                            (asset.Location.AssetState.SystemConnection == SystemConnectionState.Connected ||
+                             asset.Location.AssetState.SystemConnection == SystemConnectionState.LimitedConnection ||
+                             asset.Location.AssetState.SystemConnection == SystemConnectionState.SecondaryConnection) &&
+                            asset.Location.AssetState.AssetPresence == AssetPresenceState.Present);
+                default:
+                    // Only Equal and Unequal are supported; other operators throw when the
+                    // expression is built.
+                    throw new ArgumentOutOfRangeException(_queryOperator.ToString());
+            }
+        }
+
+    }
+}
