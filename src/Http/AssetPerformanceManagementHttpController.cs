@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Asset;
-using NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Attribute;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Availability;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Core;

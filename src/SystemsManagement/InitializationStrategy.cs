@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using NationalInstruments.Skyline.AssetPerformanceManagement.Monitoring;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Repository;
 using NationalInstruments.Skyline.MessageBus.Interfaces;
 using NationalInstruments.SystemsManagement;

@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using NationalInstruments.Skyline.AssetPerformanceManagement.Monitoring;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Repository;
 using NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManagement.Monitoring;
 using NationalInstruments.Skyline.MessageBus;
