@@ -15,6 +15,7 @@ using NationalInstruments.Skyline.MessageBus.Errors;
 using NationalInstruments.Skyline.MessageBus.Interfaces;
 using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessageObjects;
 using NationalInstruments.Skyline.Shared.Helper;
+using AssetModel = NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model.AssetModel;
 
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset
 {

@@ -12,6 +12,7 @@ using NationalInstruments.Skyline.AssetPerformanceManagement.Repository;
 using NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManagement;
 using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessageObjects;
 using NationalInstruments.Skyline.MessageBus.Interfaces;
+using AssetModel = NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model.AssetModel;
 
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
 {

@@ -207,11 +207,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository
             // the connection settings used by all of them.
             var context = this.GetOrCreateDataContext(serviceSettings);
             var dataVersionCollectionName = GetDataVersionCollectionName(serviceSettings);
-            var servicePolicyCollection = this.GetServicePolicyCollectionName(serviceSettings);
+            var assetCollection = this.GetAssetCollectionName(serviceSettings);
             MigrationManager migrationManager = new MigrationManager(
                 context.Database,
                 dataVersionCollectionName,
-                servicePolicyCollection);
+                assetCollection);
             migrationManager.Migrate();
         }
 

@@ -18,7 +18,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             return e.PropertiesUpdated.Count() == 3 &&
                    e.PropertiesUpdated.Contains(UpdatableMinionProperty.Grains) &&
                    e.PropertiesUpdated.Contains(UpdatableMinionProperty.ConnectionInfo) &&
-                   e.PropertiesUpdated.Contains(UpdatableMinionProperty.Keywords);
+                   e.PropertiesUpdated.Contains(UpdatableMinionProperty.PropertyBag);
         }
 
         public override async Task UpdateAsync(string minionId)

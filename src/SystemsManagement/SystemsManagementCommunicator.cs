@@ -139,9 +139,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             }
             catch (SystemsManagementException smsException)
             {
-                // Enum.GetName returns null for a code that is not defined in ErrorCode, so the
-                // message then shows an empty error name.
-                var smsErrorCode = Enum.GetName(typeof(ErrorCode), smsException.ErrorCode);
+                // A code that has no name shows as its number.
+                var smsErrorCode = smsException.ErrorCode.ToString();
                 LoggerHelper.LogExceptionWithMessage(_traceLogger, smsException, $"MinionUpdated failed for minion {e.MinionId} on strategy {updateStrategy?.GetType()} with SystemsManagement error {smsErrorCode} and message: { smsException.Message}.");
             }
             catch (NullReferenceException nullRefException)
@@ -227,7 +226,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             }
             catch (SystemsManagementException smsException)
             {
-                var smsErrorCode = Enum.GetName(typeof(ErrorCode), smsException.ErrorCode);
+                var smsErrorCode = smsException.ErrorCode.ToString();
                 _traceLogger.Error("GetSelfCalibrationJob failed for job " + e.JobId + " with SystemsManagement error " + smsErrorCode + " and message: " + smsException.Message + ".");
             }
             catch (ObjectDisposedException disposedException)

@@ -346,7 +346,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model
                     Name = source.AssetName,
                     FirmwareVersion = source.FirmwareVersion,
                     HardwareVersion = source.HardwareVersion,
-                    BusType = source.BusType,
+                    BusType = (BusType)source.BusType,
                     VisaResourceName = source.VisaResourceName,
                     TemperatureSensors = MapTemperatureSensors(source),
                     SupportsSelfCalibration = source.SupportsSelfCalibration ?? false,

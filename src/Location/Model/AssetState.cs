@@ -81,8 +81,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Location.Model
             {
                 return new AssetState
                 {
-                    SystemConnection = source.SystemConnection,
-                    AssetPresence = source.AssetPresence
+                    SystemConnection = (SystemConnectionState)source.SystemConnection,
+                    AssetPresence = (AssetPresenceStatus)source.AssetPresence
                 };
             }
         }

@@ -16,7 +16,7 @@ namespace NationalInstruments.Skyline.MessageBus
         public Error(ErrorCode errorCode, params string[] args)
         {
             Name = errorCode.Category + "." + errorCode.Name;
-            Code = errorCode.Code;
+            Code = errorCode.NumericCode ?? -1;
             Args = args?.ToList() ?? new List<string>();
             Message = Args.Count > 0 ? string.Format(errorCode.Message, Args.ToArray()) : errorCode.Message;
         }

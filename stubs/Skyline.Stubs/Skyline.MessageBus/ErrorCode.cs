@@ -9,14 +9,13 @@ namespace NationalInstruments.Skyline.MessageBus
     public class ErrorCode
     {
         private static readonly Dictionary<string, ErrorCode> Registered = new Dictionary<string, ErrorCode>();
-        private static int _nextUnnumberedCode = -1;
 
-        public ErrorCode(string category, string name, string message, int code)
+        public ErrorCode(string category, string name, string message, int? numericCode)
         {
             Category = category;
             Name = name;
             Message = message;
-            Code = code;
+            NumericCode = numericCode;
         }
 
         public string Category { get; }
@@ -25,16 +24,19 @@ namespace NationalInstruments.Skyline.MessageBus
 
         public string Message { get; }
 
-        public int Code { get; }
+        /// <summary>
+        /// The numeric code; null for a code registered without one.
+        /// </summary>
+        public int? NumericCode { get; }
 
         /// <summary>
-        /// Registers a code; a code registered without a number gets the next free negative one.
+        /// Registers a code under its category and name.
         /// </summary>
-        public static ErrorCode Register(string category, string name, string message, int? code = null)
+        public static ErrorCode Register(string category, string name, string message, int? numericCode = null)
         {
             lock (Registered)
             {
-                var errorCode = new ErrorCode(category, name, message, code ?? _nextUnnumberedCode--);
+                var errorCode = new ErrorCode(category, name, message, numericCode);
                 Registered[category + "." + name] = errorCode;
                 return errorCode;
             }
@@ -42,7 +44,7 @@ namespace NationalInstruments.Skyline.MessageBus
 
         public override string ToString()
         {
-            return $"{Category}.{Name} ({Code}): {Message}";
+            return $"{Category}.{Name} ({NumericCode}): {Message}";
         }
     }
 }

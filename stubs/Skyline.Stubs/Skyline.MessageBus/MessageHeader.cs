@@ -1,4 +1,6 @@
 // Stand-in for the message bus library's message header (NationalInstruments.Skyline.MessageBus).
+using System.Collections.Generic;
+
 namespace NationalInstruments.Skyline.MessageBus
 {
     /// <summary>
@@ -25,5 +27,10 @@ namespace NationalInstruments.Skyline.MessageBus
         /// The instance queue a response or routed message is sent to.
         /// </summary>
         public string Target { get; set; }
+
+        /// <summary>
+        /// Named values that travel with the message, such as the web server's user.
+        /// </summary>
+        public Dictionary<string, string> Properties { get; set; } = new Dictionary<string, string>();
     }
 }

@@ -544,7 +544,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 {
                     infos.Add(new SensorTemperatureEntry(
                         name: (string)assetBag.GetPropertyOrDefault(tempName0Tag + i, string.Empty),
-                        temperature: (double)assetBag.GetPropertyOrDefault(tempReading0Tag + i, double.NaN)));
+                        reading: (double)assetBag.GetPropertyOrDefault(tempReading0Tag + i, double.NaN)));
                 }
 
                 return infos;

@@ -3,6 +3,8 @@ using System.Linq.Expressions;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Core.Specifications;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Model;
 using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessageObjects;
+using NationalInstruments.SystemApi;
+using NationalInstruments.SystemsManagement;
 
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Specifications
 {
@@ -35,18 +37,18 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             {
                 case QueryOperator.Equal:
                     return asset =>
-                        (asset.Location.AssetState.SystemConnection == SystemConnectionState.Connected ||
-                         asset.Location.AssetState.SystemConnection == SystemConnectionState.LimitedConnection ||
-                         asset.Location.AssetState.SystemConnection == SystemConnectionState.SecondaryConnection) &&
-                        asset.Location.AssetState.AssetPresence == AssetPresenceState.Present;
+                        (asset.Location.AssetState.SystemConnection == ConnectionState.Connected ||
+                         asset.Location.AssetState.SystemConnection == ConnectionState.LimitedConnection ||
+                         asset.Location.AssetState.SystemConnection == ConnectionState.SecondaryConnection) &&
+                        asset.Location.AssetState.AssetPresence == IsPresentStatus.Present;
                 case QueryOperator.Unequal:
                     // Unequal is the exact negation of the active condition, so it includes assets
                     // that are connected but not present, and present but disconnected.
                     return asset => !( //NOT ACTIVE
-                            (asset.Location.AssetState.SystemConnection == SystemConnectionState.Connected ||
-                             asset.Location.AssetState.SystemConnection == SystemConnectionState.LimitedConnection ||
-                             asset.Location.AssetState.SystemConnection == SystemConnectionState.SecondaryConnection) &&
-                            asset.Location.AssetState.AssetPresence == AssetPresenceState.Present);
+                            (asset.Location.AssetState.SystemConnection == ConnectionState.Connected ||
+                             asset.Location.AssetState.SystemConnection == ConnectionState.LimitedConnection ||
+                             asset.Location.AssetState.SystemConnection == ConnectionState.SecondaryConnection) &&
+                            asset.Location.AssetState.AssetPresence == IsPresentStatus.Present);
                 default:
                     // Only Equal and Unequal are supported; other operators throw when the
                     // expression is built.

@@ -26,11 +26,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             switch (_queryOperator)
             {
                 case QueryOperator.Equal:
-                    return asset => asset.Location.AssetState.SystemConnection == _systemConnection;
+                    return asset => (int)asset.Location.AssetState.SystemConnection == (int)_systemConnection;
                 case QueryOperator.Unequal:
                     // Unlike the active-state condition, Unequal here excludes only the one given
                     // state, so Unequal Connected still matches LimitedConnection.
-                    return asset => asset.Location.AssetState.SystemConnection != _systemConnection;
+                    return asset => (int)asset.Location.AssetState.SystemConnection != (int)_systemConnection;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());
             }
