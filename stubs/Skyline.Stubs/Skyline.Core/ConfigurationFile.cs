@@ -19,12 +19,6 @@ namespace NationalInstruments.Skyline.Core
     public static class ConfigurationFile
     {
         /// <summary>
-        /// The environment variable that names a configuration file (see
-        /// <see cref="ReadFromEnvironment"/>).
-        /// </summary>
-        public const string PathVariable = "SKYLINE_CONFIGURATION_FILE";
-
-        /// <summary>
         /// Reads the sections from JSON text.
         /// </summary>
         /// <exception cref="FormatException">The text is not a JSON object of objects.</exception>
@@ -71,16 +65,6 @@ namespace NationalInstruments.Skyline.Core
         public static List<SectionKeyValues> Read(string path)
         {
             return Parse(File.ReadAllText(path));
-        }
-
-        /// <summary>
-        /// Reads the sections from the file named by <see cref="PathVariable"/>; null when the
-        /// variable is not set.
-        /// </summary>
-        public static List<SectionKeyValues> ReadFromEnvironment()
-        {
-            var path = Environment.GetEnvironmentVariable(PathVariable);
-            return string.IsNullOrWhiteSpace(path) ? null : Read(path.Trim());
         }
 
         private static string ToSettingValue(JToken value)

@@ -42,9 +42,12 @@ namespace NationalInstruments.Skyline.MessageBus
             }
         }
 
+        /// <summary>
+        /// The name errors of this code travel under: the category and the name.
+        /// </summary>
         public override string ToString()
         {
-            return $"{Category}.{Name} ({NumericCode}): {Message}";
+            return $"{Category}.{Name}";
         }
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using NationalInstruments.Skyline.Core;
 using NationalInstruments.Skyline.MessageBus;
 using NationalInstruments.Skyline.MessageBus.Interfaces;
 using NationalInstruments.Skyline.SkylineMessageLibrary.ConfigurationMessages;
@@ -16,11 +15,8 @@ namespace NationalInstruments.Skyline.Shared.Service
     /// after the service and shared by its instances (<see cref="WorkSubscriber"/>).
     /// <para>Configuration: the derived constructor calls <see cref="Initialize"/>, which hands the
     /// configuration sections to <see cref="TrySetConfiguration"/> and, when that returns no error,
-    /// calls <see cref="GoLive"/>. The sections are, in this order: <see cref="ConfigurationSections"/>
-    /// when the host has set it (it must do so before it composes the service); else those of the
-    /// JSON file named by the environment variable <see cref="ConfigurationFile.PathVariable"/>
-    /// (SKYLINE_CONFIGURATION_FILE; format in <see cref="ConfigurationFile"/>); else none (an empty
-    /// list). Afterwards <see cref="IsLive"/> and <see cref="ConfigurationError"/> tell the host
+    /// calls <see cref="GoLive"/>. The sections are <see cref="ConfigurationSections"/>, which the
+    /// host sets before it composes the service (none when it is not set). Afterwards <see cref="IsLive"/> and <see cref="ConfigurationError"/> tell the host
     /// how it went.</para>
     /// </summary>
     public abstract class ManagedServiceBase : IDisposable
@@ -59,8 +55,7 @@ namespace NationalInstruments.Skyline.Shared.Service
 
         /// <summary>
         /// The configuration sections of the services of this process; see the type's summary.
-        /// The host sets them before it composes a service; null (the default) means "read the
-        /// file named by SKYLINE_CONFIGURATION_FILE, if any".
+        /// The host sets them before it composes a service.
         /// </summary>
         public static List<SectionKeyValues> ConfigurationSections
         {
@@ -128,11 +123,9 @@ namespace NationalInstruments.Skyline.Shared.Service
         /// keeps it in <see cref="ConfigurationError"/> and does not go live; otherwise calls
         /// <see cref="GoLive"/>.
         /// </summary>
-        /// <exception cref="System.IO.IOException">The configuration file cannot be read.</exception>
-        /// <exception cref="FormatException">The configuration file is not valid.</exception>
         protected void Initialize()
         {
-            var sections = ConfigurationSections ?? ConfigurationFile.ReadFromEnvironment() ?? new List<SectionKeyValues>();
+            var sections = ConfigurationSections ?? new List<SectionKeyValues>();
             var error = TrySetConfiguration(sections);
             if (error != null)
             {
