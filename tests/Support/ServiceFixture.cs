@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Host;
 using NationalInstruments.Skyline.FileIngestion.StandIn;
 using NationalInstruments.Skyline.MessageBus;
@@ -33,6 +34,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Support
             FileIngestion = new FileIngestionStandIn(Path.Combine(Folder, "files"));
             Host = ServiceHost.Start(AssetPerformanceManagementService.Name, Sections(Path.GetFileName(Folder)));
             Client = new MessageService("Tests");
+            WaitForTheSyncAtStart();
         }
 
         public string Folder { get; }
@@ -76,6 +78,20 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Support
             var response = Client.PublishSynchronousMessage(request, TimeoutMilliseconds);
             Assert.NotNull(response);
             return response.ToMessage<HttpResponse>();
+        }
+
+        /// <summary>
+        /// Waits until the service has read the sample systems at start: the last asset it reads,
+        /// the DAQ device of bench-pc-02, has its calibration history.
+        /// </summary>
+        private void WaitForTheSyncAtStart()
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (Send(HttpMethod.HttpGet, "niapm/v1/assets/30227;01D9C8E2;4243;2/history/calibration").Body == null
+                && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(100);
+            }
         }
 
         /// <summary>
