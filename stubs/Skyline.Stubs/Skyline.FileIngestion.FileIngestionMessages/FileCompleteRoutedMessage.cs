@@ -11,11 +11,6 @@ namespace NationalInstruments.Skyline.FileIngestion.FileIngestionMessages
     /// </summary>
     public class FileCompleteRoutedMessage : RoutedMessage
     {
-        [JsonConstructor]
-        private FileCompleteRoutedMessage()
-        {
-        }
-
         /// <summary>
         /// Reports a file stored.
         /// </summary>

@@ -22,15 +22,5 @@ namespace NationalInstruments.Skyline.FileIngestion.FileIngestionMessages
         /// Reads the message as a <see cref="FilePacketRoutedMessage"/>.
         /// </summary>
         public static FilePacketRoutedMessage ToFilePacketRoutedMessage(this GenericMessage message) => message.ToMessage<FilePacketRoutedMessage>();
-
-        /// <summary>
-        /// Reads the message as a <see cref="FilePacketResponse"/>.
-        /// </summary>
-        public static FilePacketResponse ToFilePacketResponse(this GenericMessage message) => message.ToMessage<FilePacketResponse>();
-
-        /// <summary>
-        /// Reads the message as a <see cref="FileCompleteRoutedMessage"/>.
-        /// </summary>
-        public static FileCompleteRoutedMessage ToFileCompleteRoutedMessage(this GenericMessage message) => message.ToMessage<FileCompleteRoutedMessage>();
     }
 }

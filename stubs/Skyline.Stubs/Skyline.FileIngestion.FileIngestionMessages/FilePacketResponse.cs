@@ -10,11 +10,6 @@ namespace NationalInstruments.Skyline.FileIngestion.FileIngestionMessages
     /// </summary>
     public class FilePacketResponse : ResponseMessage
     {
-        [JsonConstructor]
-        private FilePacketResponse()
-        {
-        }
-
         /// <summary>
         /// Confirms a packet.
         /// </summary>

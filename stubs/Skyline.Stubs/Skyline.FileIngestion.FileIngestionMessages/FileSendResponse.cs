@@ -28,16 +28,6 @@ namespace NationalInstruments.Skyline.FileIngestion.FileIngestionMessages
         }
 
         /// <summary>
-        /// Answers a request with the reason it was refused.
-        /// </summary>
-        /// <param name="request">The request answered.</param>
-        /// <param name="error">The error.</param>
-        public FileSendResponse(FileSendRequest request, Error error)
-            : base(request, error)
-        {
-        }
-
-        /// <summary>
         /// The id given to the file; null when the request was refused.
         /// </summary>
         [JsonProperty]

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using NationalInstruments.Skyline.MessageBus.Interfaces;
 using RabbitMQ.Client;
 using RabbitMQ.Client.Events;

@@ -37,12 +37,6 @@ namespace NationalInstruments.Skyline.MessageBus
             message.ToMessage<AssetPerformanceManagementQueryAssetsForFileIngestionResponse>();
 
         /// <summary>
-        /// Reads the message as an <see cref="AssetPerformanceManagementCalibrationPolicyUpdatedBroadcast"/>.
-        /// </summary>
-        public static AssetPerformanceManagementCalibrationPolicyUpdatedBroadcast ToAssetPerformanceManagementCalibrationPolicyUpdatedBroadcast(this GenericMessage message) =>
-            message.ToMessage<AssetPerformanceManagementCalibrationPolicyUpdatedBroadcast>();
-
-        /// <summary>
         /// Reads the message as an <see cref="AssetPerformanceManagementMinionCalibrationUpdatedBroadcast"/>.
         /// </summary>
         public static AssetPerformanceManagementMinionCalibrationUpdatedBroadcast ToAssetPerformanceManagementMinionCalibrationUpdatedBroadcast(this GenericMessage message) =>

@@ -14,13 +14,6 @@ namespace NationalInstruments.Skyline.SkylineMessageLibrary.ConfigurationMessage
         private Dictionary<string, string> _keyValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
-        /// Creates an empty, unnamed section.
-        /// </summary>
-        public SectionKeyValues()
-        {
-        }
-
-        /// <summary>
         /// Creates a section with the given name and settings.
         /// </summary>
         public SectionKeyValues(string name, IDictionary<string, string> keyValues)
