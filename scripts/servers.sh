@@ -7,6 +7,11 @@ cd "$(dirname "$0")/.."
 if ! rabbitmqctl -q status >/dev/null 2>&1; then
     rabbitmq-server -detached
 fi
+# The node answers only once it has registered, a few seconds after -detached returns.
+for _ in $(seq 1 60); do
+    rabbitmqctl -q await_startup --timeout 120 >/dev/null 2>&1 && break
+    sleep 2
+done
 rabbitmqctl -q await_startup --timeout 120
 
 port="${MONGO_PORT:-27017}"
