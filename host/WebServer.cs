@@ -100,7 +100,6 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Host
                 Method = method,
                 Path = request.Url.AbsolutePath,
                 QueryString = request.Url.Query,
-                Headers = request.Headers.AllKeys.ToDictionary(key => key, key => request.Headers[key]),
                 Privileges = new List<string>(_privileges)
             };
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))

@@ -1,5 +1,4 @@
 // Stand-in for the HTTP message types (NationalInstruments.Skyline.SkylineMessageLibrary.HttpMessages).
-using System;
 using System.Collections.Generic;
 using NationalInstruments.Skyline.MessageBus;
 using Newtonsoft.Json;
@@ -13,14 +12,13 @@ namespace NationalInstruments.Skyline.SkylineMessageLibrary.HttpMessages
     /// from it.
     /// </summary>
     /// <remarks>
-    /// The web server fills in what it received (method, path, query string, headers, body) and
+    /// The web server fills in what it received (method, path, query string, body) and
     /// what the sign-in told it about the caller: the caller's privileges in
     /// <see cref="Privileges"/>, and the user's name and id in the message header's properties
     /// under "ws_user" and "ws_userId".
     /// </remarks>
     public class HttpRequest : RequestMessage
     {
-        private Dictionary<string, string> _headers = CreateHeaderDictionary();
         private List<string> _privileges = new List<string>();
 
         /// <summary>
@@ -49,28 +47,6 @@ namespace NationalInstruments.Skyline.SkylineMessageLibrary.HttpMessages
         public string QueryString { get; set; }
 
         /// <summary>
-        /// The request's headers by name; names are matched without regard to case. Setting null
-        /// leaves an empty dictionary.
-        /// </summary>
-        public Dictionary<string, string> Headers
-        {
-            get { return _headers; }
-            set
-            {
-                var headers = CreateHeaderDictionary();
-                if (value != null)
-                {
-                    foreach (var header in value)
-                    {
-                        headers[header.Key] = header.Value;
-                    }
-                }
-
-                _headers = headers;
-            }
-        }
-
-        /// <summary>
         /// The request's body as text; null or empty when it has none.
         /// </summary>
         public string Body { get; set; }
@@ -83,11 +59,6 @@ namespace NationalInstruments.Skyline.SkylineMessageLibrary.HttpMessages
         {
             get { return _privileges; }
             set { _privileges = value ?? new List<string>(); }
-        }
-
-        private static Dictionary<string, string> CreateHeaderDictionary()
-        {
-            return new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         }
     }
 }

@@ -13,8 +13,6 @@ namespace NationalInstruments.Skyline.SkylineMessageLibrary.HttpMessages
     /// </summary>
     public class HttpResponse : ResponseMessage
     {
-        private Dictionary<string, string> _headers = CreateHeaderDictionary();
-
         /// <summary>
         /// Creates an empty 200 OK response to the given request.
         /// </summary>
@@ -35,36 +33,14 @@ namespace NationalInstruments.Skyline.SkylineMessageLibrary.HttpMessages
         public HttpStatusCode StatusCode { get; set; }
 
         /// <summary>
-        /// The response's headers by name; names are matched without regard to case. Setting null
-        /// leaves an empty dictionary.
+        /// The response's headers by name; names are matched without regard to case.
         /// </summary>
-        public Dictionary<string, string> Headers
-        {
-            get { return _headers; }
-            set
-            {
-                var headers = CreateHeaderDictionary();
-                if (value != null)
-                {
-                    foreach (var header in value)
-                    {
-                        headers[header.Key] = header.Value;
-                    }
-                }
-
-                _headers = headers;
-            }
-        }
+        public Dictionary<string, string> Headers { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// The response's body as bytes (UTF-8 text for a JSON body); null when it has none. In
         /// JSON it is written as base64.
         /// </summary>
         public byte[] Body { get; set; }
-
-        private static Dictionary<string, string> CreateHeaderDictionary()
-        {
-            return new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        }
     }
 }
