@@ -254,16 +254,20 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset
 
         private static IEnumerable<string> GetValidKeywordsToSynchronize(AssetModel asset, IEnumerable<string> keywords, IEnumerable<string> invalidKeywords)
         {
-            // Null means keywords were not part of the request, so the asset's existing keywords
-            // are used. Except also drops duplicates.
-            return keywords?.Except(invalidKeywords) ?? asset.Keywords;
+            // Null means keywords were not part of the request, and a non-empty list without a
+            // valid keyword changes none, so the asset's existing keywords are used then. Except
+            // also drops duplicates.
+            var validKeywords = keywords?.Except(invalidKeywords);
+            return validKeywords != null && (validKeywords.Any() || !keywords.Any()) ? validKeywords : asset.Keywords;
         }
 
         private static IDictionary<string, string> GetValidPropertiesToSynchronize(AssetModel asset, IDictionary<string, string> properties, Dictionary<string, string> invalidProperties)
         {
-            // Null means properties were not part of the request, so the asset's existing
-            // properties are kept.
-            return properties?.Except(invalidProperties).ToDictionary(prop => prop.Key, prop => prop.Value) ?? asset.Properties;
+            // Null means properties were not part of the request, and a non-empty dictionary
+            // without a valid property changes none, so the asset's existing properties are kept
+            // then.
+            var validProperties = properties?.Except(invalidProperties).ToDictionary(prop => prop.Key, prop => prop.Value);
+            return validProperties != null && (validProperties.Any() || !properties.Any()) ? validProperties : asset.Properties;
         }
 
         private ErrorModel HandleInvalidMetadataResult(string assetIdentifier, IEnumerable<string> invalidKeywords, Dictionary<string, string> invalidProperties, SystemsManagementUpdateMetadataResponse metadataSynchronizationResult)

@@ -183,6 +183,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.SystemsMa
                 var metadata = _service.SystemsManagement.GetResourceMetadata("lab-pxi-01", "pxi/PXI1Slot3");
                 Assert.Equal(new[] { "switch" }, metadata.Keywords);
                 Assert.Equal("7", metadata.Properties["Bench"]);
+
+                // Keywords that are all invalid change none of the system's keywords.
+                _service.Send(HttpMethod.HttpPatch, path, "{\"keywords\":[\"\"],\"properties\":{\"Bench\":\"8\"}}");
+                metadata = _service.SystemsManagement.GetResourceMetadata("lab-pxi-01", "pxi/PXI1Slot3");
+                Assert.Equal(new[] { "switch" }, metadata.Keywords);
+                Assert.Equal("8", metadata.Properties["Bench"]);
             }
             finally
             {
