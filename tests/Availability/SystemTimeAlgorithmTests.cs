@@ -83,5 +83,14 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Availabil
             Assert.Equal(50, availability[SystemTimeAlgorithm.NotPresentInAnySystem][name], Precision);
             Assert.Equal(50, availability["SysA"][name], Precision);
         }
+
+        [Fact]
+        public void AvailabilityModelsBuiltApartFromTheSameEntriesAreEqual()
+        {
+            AssetAvailabilityModel Model() => new AssetAvailabilityModel("SysA", new[] { new AssetTimespanAvailability("2023/03/01", 50) });
+
+            Assert.Equal(Model(), Model());
+            Assert.Equal(Model().GetHashCode(), Model().GetHashCode());
+        }
     }
 }
