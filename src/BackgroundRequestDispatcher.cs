@@ -88,9 +88,15 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement
             lock (_workerTasks)
             {
                 _shuttingDown = true;
-                // A cancelled task makes WaitAll throw an AggregateException, which passes out of
-                // Dispose.
-                Task.WaitAll(_workerTasks.ToArray());
+                // A cancelled or failed task makes WaitAll throw an AggregateException once all
+                // have ended; it is the tasks' own outcome, so Dispose goes on.
+                try
+                {
+                    Task.WaitAll(_workerTasks.ToArray());
+                }
+                catch (AggregateException)
+                {
+                }
             }
         }
     }
