@@ -66,11 +66,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
             }
 
             // AddMonths(12) from 28 Feb 2020 gives 28 Feb 2021, but 1 Mar would be a natural
-            // answer when counting the day after 28 Feb; subtracting a day here accepts 27 Feb
-            // 2021 instead.
+            // answer when counting the day after 28 Feb; adding a day here accepts 1 Mar 2021
+            // too.
             if (Is28FebruaryInLeapYear(externalCalibrationDate) && (externalCalibrationRecommendedInterval % 12 == 0))
             {
-                expectedNextRecommendedDate = expectedNextRecommendedDate.AddDays(-1);
+                expectedNextRecommendedDate = expectedNextRecommendedDate.AddDays(1);
 
                 return externalCalibrationNextRecommendedDate.Date == expectedNextRecommendedDate.Date;
             }

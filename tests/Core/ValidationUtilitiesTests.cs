@@ -67,11 +67,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Core
         [InlineData("2020-01-15 09:00", 12, "2021-01-14 00:00", false)]
         [InlineData("2020-01-31 00:00", 1, "2020-02-29 00:00", true)]
         [InlineData("2020-02-28 00:00", 12, "2021-02-28 00:00", true)]
-        [InlineData("2020-02-28 00:00", 12, "2021-02-27 00:00", true)]
-        [InlineData("2020-02-28 00:00", 24, "2022-02-27 00:00", true)]
-        [InlineData("2020-02-28 00:00", 6, "2020-08-27 00:00", false)]
-        [InlineData("2019-02-28 00:00", 12, "2020-02-27 00:00", false)]
-        [InlineData("2020-02-29 00:00", 12, "2021-02-27 00:00", false)]
+        [InlineData("2020-02-28 00:00", 12, "2021-03-01 00:00", true)]
+        [InlineData("2020-02-28 00:00", 24, "2022-03-01 00:00", true)]
+        [InlineData("2020-02-28 00:00", 12, "2021-02-27 00:00", false)]
+        [InlineData("2020-02-28 00:00", 6, "2020-08-29 00:00", false)]
+        [InlineData("2019-02-28 00:00", 12, "2020-02-29 00:00", false)]
+        [InlineData("2020-02-29 00:00", 12, "2021-03-01 00:00", false)]
         public void IsNextRecommendedCalibrationDateValid_ComparesTheDateTheIntervalGivesWithTheLeapYearAllowance(
             string calibrationDate, int intervalInMonths, string nextRecommendedDate, bool expected)
         {
