@@ -206,9 +206,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.FileIngestion
 
         private Error PublishPacketAndCheckForErrors(FileSendResponse metadataResponse, FilePacketRoutedMessage message, byte[] packet)
         {
-            _messageService.PublishSynchronousMessage(message, _timeout);
-            // Rechecks the metadata response, not the result of this synchronous publish.
-            return CheckResponseForErrors(metadataResponse);
+            // The packet's answer carries its error the way the metadata response does.
+            var response = _messageService.PublishSynchronousMessage(message, _timeout);
+            return CheckResponseForErrors(response?.ToFileSendResponse());
         }
 
         private Error PublishLastPacket(FileSendResponse metadataResponse, MemoryStream stream, byte[] packet, int numPackets)

@@ -51,13 +51,17 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.FileInges
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(_service.FileIngestion.Folder, name)));
         }
 
-        [Fact]
-        public void WithoutACompletionTheSendTimesOut()
+        private static readonly ErrorCode PacketRefused = ErrorCode.Register("Tests", nameof(PacketRefused), "The packet is refused.");
+
+        /// <summary>
+        /// Sends 10 bytes in packets of 4 to a fake file ingestion service alone, which gives the
+        /// id "fake" and never completes. Every file ingestion stand-in on this virtual host (the
+        /// fixture's) consumes the shared work queue and would complete the file. A consumer of
+        /// higher priority on that queue gets every request while it lives and drops them, so only
+        /// the fake answers; the packets come to its queue, where onPacket may answer them.
+        /// </summary>
+        private Error SendToAFake(Action<MessageService, GenericMessage> onPacket, out string id)
         {
-            // Every file ingestion stand-in on this virtual host (the fixture's) consumes the shared
-            // work queue and would complete the file. A consumer of higher priority on that queue
-            // gets every request while it lives and drops them, so only the fake answers: it gives
-            // an id, lets the packets come to its queue and never completes.
             var uri = Environment.GetEnvironmentVariable(MessageService.BrokerUriVariable);
             var factory = new ConnectionFactory { Uri = new Uri(string.IsNullOrWhiteSpace(uri) ? MessageService.DefaultBrokerUri : uri) };
             using (var connection = factory.CreateConnection())
@@ -68,13 +72,35 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.FileInges
                 channel.QueueDeclare(FileIngestionStandIn.ServiceName, false, false, true, null);
                 channel.BasicConsume(new EventingBasicConsumer(channel), FileIngestionStandIn.ServiceName, true,
                     arguments: new Dictionary<string, object> { { "x-priority", 10 } });
-                fake.RegisterCallback(typeof(FileSendRequest), m => fake.PublishResponse(new FileSendResponse(m.ToFileSendRequest(), "never-completed")));
+                fake.RegisterCallback(typeof(FileSendRequest), m => fake.PublishResponse(new FileSendResponse(m.ToFileSendRequest(), "fake")));
+                fake.RegisterCallback(typeof(FilePacketRoutedMessage), m => onPacket(fake, m));
 
-                var error = sender.SendFile(new byte[10], "never-completed.bin", new Dictionary<string, string>(), out var id);
-
-                Assert.Equal("never-completed", id);
-                Assert.Equal(AssetPerformanceManagementServiceErrorCodes.FileUploadTimedOut.NumericCode, error?.Code);
+                return sender.SendFile(new byte[10], "fake.bin", new Dictionary<string, string>(), out id);
             }
+        }
+
+        [Fact]
+        public void WithoutACompletionTheSendTimesOut()
+        {
+            // Each packet sent synchronously is confirmed.
+            var error = SendToAFake((fake, packet) =>
+            {
+                if (!string.IsNullOrEmpty(packet.Header.CorrelationId))
+                {
+                    fake.PublishResponse(new FilePacketResponse(packet.ToFilePacketRoutedMessage()));
+                }
+            }, out var id);
+
+            Assert.Equal("fake", id);
+            Assert.Equal(AssetPerformanceManagementServiceErrorCodes.FileUploadTimedOut.NumericCode, error?.Code);
+        }
+
+        [Fact]
+        public void APacketTheServiceRefusesFailsTheSend()
+        {
+            var error = SendToAFake((fake, packet) => fake.PublishResponse(new FilePacketResponse(packet.ToFilePacketRoutedMessage(), new Error(PacketRefused))), out _);
+
+            Assert.Equal("Tests." + nameof(PacketRefused), error?.Name);
         }
     }
 }
