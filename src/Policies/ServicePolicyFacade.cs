@@ -107,7 +107,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Policies
                 // Listeners receive only the new day count, not the whole policy.
                 _amqpPublisher.BroadcastCalibrationPolicyUpdated(daysForApproachingCalibrationDueDate);
             }
-            catch (NullReferenceException e)
+            catch (Exception e)
             {
                 LoggerHelper.LogExceptionWithMessage(_traceLogger, e, "BroadcastCalibrationPolicyUpdated failed after updating the service policy.");
             }

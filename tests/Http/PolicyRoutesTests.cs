@@ -2,7 +2,12 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Amqp;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Policies;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Policies.Model;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Repository;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Support;
+using NationalInstruments.Skyline.MessageBus;
 using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessages;
 using Xunit;
 using HttpMethod = NationalInstruments.Skyline.SkylineMessageLibrary.HttpMessages.HttpMethod;
@@ -83,6 +88,20 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Http
                 var id = (string)_client.Get(Dell + "/history/calibration")["calibrationHistory"].First(entry => (DateTime)entry["date"] == date)["id"];
                 _client.Post(Dell + "/history/delete-calibrations", "{\"calibrationIds\":[\"" + id + "\"]}");
             }
+        }
+
+        [Fact]
+        public void APolicyStoredWhenTheBroadcastFailsIsUpdated()
+        {
+            var database = new TestDatabase();
+            var store = database.Factory.GetOrCreateServicePolicyDataStore(database.Settings, TestDatabase.Logger);
+            var messageService = new MessageService("Tests_Policies");
+            var communicator = new AmqpServiceCommunicator(messageService.CreateWorkSubscriber(), null, messageService);
+            messageService.Dispose();
+            var facade = new ServicePolicyFacade(new AmqpPublisher(communicator, TestDatabase.Logger), store, TestDatabase.Logger);
+
+            Assert.True(facade.UpdateServicePolicy(new ServicePolicy(new CalibrationPolicy(45))));
+            Assert.Equal(45, store.GetDaysForApproachingCalibrationDueDate());
         }
 
         [Theory]
