@@ -521,7 +521,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 // null.
                 for (var i = 0; i < (int)numberOfDrivers; i++)
                 {
-                    var driverProgName = assetBag.GetPropertyOrDefault(AttributeTag.DriverProgName0 + i, string.Empty);
+                    var driverProgName = (string)assetBag.GetPropertyOrDefault(AttributeTag.DriverProgName0 + i, string.Empty);
 
                     if (driverProgName == "ni-visa")
                     {
