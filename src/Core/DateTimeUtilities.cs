@@ -100,7 +100,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
                 // The double keeps only 53 bits, so precision below a tick is lost in the
                 // conversion.
                 double subSecondOffset = Math.Pow(2, -64) * unitsSinceLastSecond;
-                return new DateTime((long)(secondsSince1904 * TicksConversionUnit + subSecondOffset * TicksConversionUnit), DateTimeKind.Utc);
+                return new DateTime((long)(secondsSince1904 * TicksConversionUnit) + (long)(subSecondOffset * TicksConversionUnit), DateTimeKind.Utc);
             }
             catch (ArgumentOutOfRangeException)
             {

@@ -78,9 +78,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
         /// </summary>
         public static uint GetModelNumberOrDefault(IReadOnlyPropertyBag assetBag, uint defaultValue)
         {
-            var moduleModelCode = assetBag.GetPropertyOrDefault(CSeriesModuleModelCode, defaultValue);
-            // Zero means the module code is absent or unset; a nonzero defaultValue skips this
-            // fallback when the tag is missing.
+            var moduleModelCode = assetBag.GetPropertyOrDefault(CSeriesModuleModelCode, 0u);
+            // Zero means the module code is absent or unset.
             if (moduleModelCode == 0)
             {
                 moduleModelCode = assetBag.GetPropertyOrDefault(AttributeTag.ModelNumber, defaultValue);

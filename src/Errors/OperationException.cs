@@ -33,11 +33,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Errors
             Error = errorCode;
         }
 
-        /// <summary>
-        /// Error is not read back here, so it is lost after deserialization.
-        /// </summary>
         protected OperationException(SerializationInfo info, StreamingContext context)
-            : base(info, context) { }
+            : base(info, context)
+        {
+            Error = (ErrorCode)info.GetValue("Error", typeof(ErrorCode));
+        }
 
         public ErrorCode Error { get; }
 

@@ -19,7 +19,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository
 
         public ProviderDuplicateKeyException(string message, Exception inner) : base(message, inner) { }
 
-        protected ProviderDuplicateKeyException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        protected ProviderDuplicateKeyException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            ProcessedItems = (IEnumerable<T>)info.GetValue(nameof(ProcessedItems), typeof(IEnumerable<T>));
+            DuplicateItems = (IEnumerable<T>)info.GetValue(nameof(DuplicateItems), typeof(IEnumerable<T>));
+        }
 
         public ProviderDuplicateKeyException(string message, IEnumerable<T> processedItems, IEnumerable<T> duplicateItems) : base(message)
         {

@@ -84,7 +84,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             // string to object, and the final cast throws if the stored value is not a string.
             object result = string.Empty;
             ((Dictionary<string, object>)minion.Grains)?.TryGetValue(HostNameGrainsKey, out result);
-            return (string)result;
+            return (string)result ?? string.Empty;
         }
 
         /// <summary>

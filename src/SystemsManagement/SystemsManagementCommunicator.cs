@@ -61,8 +61,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             CreateTracePoints();
 
             // If either manager is null, no strategies are created and no events are subscribed,
-            // but the instance is still returned. Dispose on such an instance would still call
-            // UnregisterSystemsManagerEvents, which dereferences both managers.
+            // but the instance is still returned; Dispose then unsubscribes nothing.
             if (_systemsManager != null && _assetMonitoringManager != null)
             {
                 RegisterAssetUpdateStrategies();
@@ -175,11 +174,18 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             try
             {
                 var minions = await _systemsManager.GetMinionsAsync();
-                // Systems are initialized one after another. The first failure stops the loop, so
-                // systems later in the list are left unsynced until events arrive for them.
+                // Systems are initialized one after another. A system that fails is logged and the
+                // loop goes on with the next one.
                 foreach (var minion in minions)
                 {
-                    await _initializationStrategy.UpdateAsync(minion.Id);
+                    try
+                    {
+                        await _initializationStrategy.UpdateAsync(minion.Id);
+                    }
+                    catch (Exception exception)
+                    {
+                        LoggerHelper.LogExceptionWithMessage(_traceLogger, exception, $"Systems Management Communicator failed to initialize {minion.Id}.");
+                    }
                 }
             }
             catch (Exception exception)
@@ -312,7 +318,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
 
             if (disposing)
             {
-                UnregisterSystemsManagerEvents();
+                if (_systemsManager != null && _assetMonitoringManager != null)
+                {
+                    UnregisterSystemsManagerEvents();
+                }
                 (_systemsManager as IDisposable)?.Dispose();
                 _assetMonitoringManager?.Dispose();
             }

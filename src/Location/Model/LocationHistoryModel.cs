@@ -62,7 +62,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Location.Model
                 && string.Equals(ResourceUri, other.ResourceUri) 
                 && SlotNumber == other.SlotNumber 
                 && string.Equals(SystemName, other.SystemName) 
-                && State.Equals(other.State) 
+                && Equals(State, other.State) 
                 && Timestamp.Equals(other.Timestamp);
         }
 
@@ -86,8 +86,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Location.Model
                 hashCode = (hashCode*397) ^ SlotNumber;
                 hashCode = (hashCode*397) ^ (SystemName != null ? SystemName.GetHashCode() : 0);
                 // State is a reference type and may be null; null adds 0, in line with Equals
-                // treating two null states as equal through the State.Equals call only when this
-                // State is not null.
+                // treating two null states as equal.
                 hashCode = (hashCode*397) ^ (State != null ? State.GetHashCode() : 0);
                 hashCode = (hashCode*397) ^ Timestamp.GetHashCode();
                 return hashCode;
