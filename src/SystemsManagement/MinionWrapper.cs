@@ -79,9 +79,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         /// <returns>The hostname if found or string.Empty if not found.</returns>
         public static string TryGetSystemName(Minion minion)
         {
-            // Starts as an empty string so a missing grain, or grains that are null, yield
-            // string.Empty rather than null. The cast throws if the grains are not a Dictionary of
-            // string to object, and the final cast throws if the stored value is not a string.
+            // Starts as an empty string for grains that are null; a missing grain leaves null,
+            // which the return turns into string.Empty. The cast throws if the grains are not a
+            // Dictionary of string to object, and the final cast throws if the stored value is not
+            // a string.
             object result = string.Empty;
             ((Dictionary<string, object>)minion.Grains)?.TryGetValue(HostNameGrainsKey, out result);
             return (string)result ?? string.Empty;
