@@ -1,4 +1,5 @@
 using System;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Http;
 
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
 {
@@ -22,7 +23,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
         internal override void ParseFromUri(UriTemplateMatch uri)
         {
             base.ParseFromUri(uri);
-            CalibratableOnly = Parser.GetValueOrDefault("calibratableOnly", DefaultCalibratableOnly);
+            CalibratableOnly = Parser.GetValueOrDefault(AssetPerformanceManagementHttpConstants.CalibratableOnlyQueryParameter, DefaultCalibratableOnly);
         }
 
         internal static Builder CreateBuilder()

@@ -1,4 +1,5 @@
 using System;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Http;
 
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
 {
@@ -85,12 +86,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
         {
             base.ParseFromUri(uri);
 
-            Skip = Parser.GetValueOrDefault("skip", DefaultSkip);
-            Take = Parser.GetValueOrDefault("take", DefaultTake);
+            Skip = Parser.GetValueOrDefault(AssetPerformanceManagementHttpConstants.SkipQueryParameter, DefaultSkip);
+            Take = Parser.GetValueOrDefault(AssetPerformanceManagementHttpConstants.TakeQueryParameter, DefaultTake);
             // With DefaultOrderBy null, a missing orderBy yields null. A string passes through
             // ChangeType unchanged.
-            OrderBy = Parser.GetValueOrDefault("orderBy", DefaultOrderBy);
-            OrderByDescending = Parser.GetValueOrDefault("orderByDescending", DefaultOrderByDescending);
+            OrderBy = Parser.GetValueOrDefault(AssetPerformanceManagementHttpConstants.OrderByQueryParameter, DefaultOrderBy);
+            OrderByDescending = Parser.GetValueOrDefault(AssetPerformanceManagementHttpConstants.OrderByDescendingQueryParameter, DefaultOrderByDescending);
         }
     }
 }

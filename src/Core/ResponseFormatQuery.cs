@@ -1,4 +1,5 @@
 using System;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Http;
 
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
 {
@@ -32,8 +33,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
         {
             base.ParseFromUri(uri);
 
-            ResponseFormat = Parser.GetValueOrDefault("responseFormat", DefaultResponseFormat);
-            Destination = Parser.GetValueOrDefault("destination", DefaultDestination);
+            ResponseFormat = Parser.GetValueOrDefault(AssetPerformanceManagementHttpConstants.ResponseFormatQueryParameter, DefaultResponseFormat);
+            Destination = Parser.GetValueOrDefault(AssetPerformanceManagementHttpConstants.ResponseDestinationQueryParameter, DefaultDestination);
         }
     }
 }
