@@ -92,15 +92,15 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
                 var secondToLastUint = UInt32.Parse(substrings[1], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
                 var thirdToLastUint = UInt32.Parse(substrings[2], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
                 var fourthToLastUint = UInt32.Parse(substrings[3], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                UInt64 dateTime0001Base = (((UInt64)fourthToLastUint) << 32) | thirdToLastUint;
+                UInt64 sysApiSeconds = (((UInt64)fourthToLastUint) << 32) | thirdToLastUint;
                 // Unsigned subtraction, so it wraps back to the seconds-since-0001 count that
                 // DateTime ticks are built from.
-                UInt64 secondsSince1904 = dateTime0001Base - OffsetBetween0001And1904;
+                UInt64 secondsSince0001 = sysApiSeconds - OffsetBetween0001And1904;
                 UInt64 unitsSinceLastSecond = (((UInt64) secondToLastUint) << 32) | lastUint;
                 // The double keeps only 53 bits, so precision below a tick is lost in the
                 // conversion.
                 double subSecondOffset = Math.Pow(2, -64) * unitsSinceLastSecond;
-                return new DateTime((long)(secondsSince1904 * TicksConversionUnit) + (long)(subSecondOffset * TicksConversionUnit), DateTimeKind.Utc);
+                return new DateTime((long)(secondsSince0001 * TicksConversionUnit) + (long)(subSecondOffset * TicksConversionUnit), DateTimeKind.Utc);
             }
             catch (ArgumentOutOfRangeException)
             {
@@ -111,18 +111,17 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
         internal static string DateTimeToSerializedSysApiString(DateTime dateTime)
         {
             var ticksSince0001 = dateTime.Ticks;
-            // These are whole seconds since 0001, despite the variable name; the remainder is
-            // taken from them next.
-            UInt64 timeBefore1904 = (UInt64)ticksSince0001 / TicksConversionUnit;
-            UInt64 sysApiSeconds = timeBefore1904 + OffsetBetween0001And1904;
-            double remainderInSeconds = ((double)(ticksSince0001 - (long)(timeBefore1904 * TicksConversionUnit)) / (double)TicksConversionUnit);
+            // The remainder is taken from these whole seconds next.
+            UInt64 secondsSince0001 = (UInt64)ticksSince0001 / TicksConversionUnit;
+            UInt64 sysApiSeconds = secondsSince0001 + OffsetBetween0001And1904;
+            double remainderInSeconds = ((double)(ticksSince0001 - (long)(secondsSince0001 * TicksConversionUnit)) / (double)TicksConversionUnit);
             // The fraction is scaled to 2^64 units; 0.5 s becomes 0x80000000 in the high fraction
             // word.
-            UInt64 sysApiPicoSeconds = (UInt64)(Math.Pow(2, 64) * remainderInSeconds);
+            UInt64 sysApiSecondFraction = (UInt64)(Math.Pow(2, 64) * remainderInSeconds);
             var sysApiTimeParts = new UInt32[]
             { 
-                (UInt32)sysApiPicoSeconds,
-                (UInt32)(sysApiPicoSeconds >> 32),
+                (UInt32)sysApiSecondFraction,
+                (UInt32)(sysApiSecondFraction >> 32),
                 (UInt32)sysApiSeconds,
                 (UInt32)(sysApiSeconds >> 32),
             };

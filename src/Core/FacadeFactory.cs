@@ -138,14 +138,14 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
                     {
                         // Built inside the lock so only one synchronizer is requested for the
                         // assets facade.
-                        var sysApiClientWrapper = _metadataSynchronizerFactory.GetOrCreateMetadataSynchronizer(
+                        var metadataSynchronizer = _metadataSynchronizerFactory.GetOrCreateMetadataSynchronizer(
                             messageCommunication,
                             traceLogger);
 
                         var dataStoreWrapper = GetOrCreateDataStoreWrapper(serviceSettings, traceLogger);
                         var servicePolicyFacade = GetOrCreateServicePolicyFacade(amqpPublisher, serviceSettings,
                             traceLogger);
-                        _assetsFacade = new AssetsFacade(sysApiClientWrapper, dataStoreWrapper, servicePolicyFacade,
+                        _assetsFacade = new AssetsFacade(metadataSynchronizer, dataStoreWrapper, servicePolicyFacade,
                             _assetFilterSpecificationFactory,
                             traceLogger);
                     }

@@ -26,8 +26,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
         /// </summary>
         public static void HandleBadStoredModel(this ITraceLogger traceLogger, Exception exception, string logMessage)
         {
-            var logMessageWithClarintInfo = $"{logMessage} Bad stored database structure, consider clearing the database.";
-            traceLogger.LogExceptionWithMessage(exception, logMessageWithClarintInfo);
+            var logMessageWithClarifyingInfo = $"{logMessage} Bad stored database structure, consider clearing the database.";
+            traceLogger.LogExceptionWithMessage(exception, logMessageWithClarifyingInfo);
         }
 
         public static void LogExceptionWithMessage(
@@ -47,8 +47,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
             ArgumentNullException exception,
             string logMessage)
         {
-            var logMessageWithClarintInfo = $"{logMessage} Query and filter must not be empty.";
-            traceLogger.LogExceptionWithMessage(exception, logMessageWithClarintInfo);
+            var logMessageWithClarifyingInfo = $"{logMessage} Query and filter must not be empty.";
+            traceLogger.LogExceptionWithMessage(exception, logMessageWithClarifyingInfo);
         }
 
         public static void LogErrorCode(
