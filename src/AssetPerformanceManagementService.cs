@@ -20,7 +20,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement
     /// configuration section.
     /// </summary>
     [Export(typeof(ManagedServiceBase))]
-    [ExportMetadata("ServiceName", "AssetPerformanceManagement")]
+    [ExportMetadata("ServiceName", Name)]
     [ExportMetadata("Option", "-apm")]
     internal class AssetPerformanceManagementService : ManagedServiceBase
     {

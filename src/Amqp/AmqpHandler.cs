@@ -100,10 +100,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Amqp
         private PaginationQuery CreatePaginationQuery(int? requestSkip, int? requestTake, string requestOrderBy, bool? requestOrderByDescending)
         {
             return PaginationQuery.CreatePaginationQueryFilter(
-                requestSkip ?? 0,
-                requestTake ?? -1,
+                requestSkip ?? PaginationQuery.DefaultSkip,
+                requestTake ?? PaginationQuery.DefaultTake,
                 requestOrderBy,
-                requestOrderByDescending ?? false);
+                requestOrderByDescending ?? PaginationQuery.DefaultOrderByDescending);
         }
 
         /// <summary>
