@@ -19,7 +19,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
     {
         public static string GetFormattedConnection(AssetState assetState)
         {
-            return IsConnected(assetState.SystemConnection) ? "Connected" : "Disconnected";
+            return IsConnected(assetState.SystemConnection) ? ReportPolicyConstants.ConnectionStateConnected : ReportPolicyConstants.ConnectionStateDisconnected;
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
             foreach (var temperatureSensor in temperatureSensors)
             {
                 var name = temperatureSensor.Name;
-                var temperature = FormatTemperatureReading(temperatureSensor.Reading, "No temperature sensor data");
+                var temperature = FormatTemperatureReading(temperatureSensor.Reading, ReportPolicyConstants.NoReadingForSensorMessage);
                 if (string.IsNullOrEmpty(name))
                 {
                     stringBuilder.AppendFormat("<{0}>", temperature);
@@ -150,7 +150,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
         /// </summary>
         private static string FormatTemperatureReading(double reading, string invalidTemperatureReadingMessage)
         {
-            return double.IsNaN(reading) || reading < -273.15
+            return double.IsNaN(reading) || reading < ReportPolicyConstants.LowestValidTemperature
                 ? invalidTemperatureReadingMessage
                 : reading.ToString(CultureInfo.InvariantCulture);
         }
@@ -161,8 +161,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
             // An unsupported or missing calibration reports "No" and never empty, unlike the other
             // external calibration fields.
             return TryGetLatestExternalCalibration(assetModel, out latestExternalCalibration) && latestExternalCalibration.IsLimited
-                ? "Yes"
-                : "No";
+                ? ReportPolicyConstants.YesMessage
+                : ReportPolicyConstants.NoMessage;
         }
 
         public static string GetFormattedExternalCalibrationComments(AssetModel assetModel)
@@ -214,8 +214,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
         {
             CalibrationModel latestSelfCalibration;
             return TryGetLatestSelfCalibration(assetModel, out latestSelfCalibration) && latestSelfCalibration.IsLimited
-                ? "Yes"
-                : "No";
+                ? ReportPolicyConstants.YesMessage
+                : ReportPolicyConstants.NoMessage;
         }
 
         public static string GetFormattedSelfCalibrationTemperature(AssetModel assetModel)
@@ -280,7 +280,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
 
         public static string GetFormattedCalibrationIsLimited(CalibrationHistoryModel calibrationHistoryModel)
         {
-            return calibrationHistoryModel.IsLimited ? "Yes" : "No";
+            return calibrationHistoryModel.IsLimited ? ReportPolicyConstants.YesMessage : ReportPolicyConstants.NoMessage;
         }
 
         public static string GetFormattedTimestampFromLocation(LocationHistoryModel locationHistoryModel)

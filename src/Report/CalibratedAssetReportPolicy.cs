@@ -18,31 +18,31 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
             // check.
             ReportProperties = new List<ReportColumn<AssetModel>>()
             {
-                new ReportColumn<AssetModel>("Minion Id", a => a.Location.MinionId),
-                new ReportColumn<AssetModel>("System", a => a.Location.SystemName),
-                new ReportColumn<AssetModel>("Connection", a => AssetReportHelper.GetFormattedConnection(a.Location.State)),
-                new ReportColumn<AssetModel>("Name", AssetReportHelper.GetFormattedName),
-                new ReportColumn<AssetModel>("Vendor", a => a.VendorName),
-                new ReportColumn<AssetModel>("Model", a => a.ModelName),
-                new ReportColumn<AssetModel>("Serial Number", a => a.SerialNumber),
-                new ReportColumn<AssetModel>("Slot Number", AssetReportHelper.GetFormattedSlotNumber),
-                new ReportColumn<AssetModel>("Presence", a => a.Location.State.AssetPresence.ToString()),
-                new ReportColumn<AssetModel>("Last External Calibration Date", AssetReportHelper.GetFormattedLatestExternalCalibrationDate),
-                new ReportColumn<AssetModel>("Recommended Calibration Date", AssetReportHelper.GetFormattedNextExternalCalibrationDate),
-                new ReportColumn<AssetModel>("External Calibration Recommended Interval (Months)", AssetReportHelper.GetFormattedExternalCalibrationInterval),
-                new ReportColumn<AssetModel>("External Calibration Temperature (Celsius)", AssetReportHelper.GetFormattedExternalCalibrationTemperature),
-                new ReportColumn<AssetModel>("External Calibration Is Limited", AssetReportHelper.GetFormattedExternalCalibrationType),
-                new ReportColumn<AssetModel>("External Calibration Comments", AssetReportHelper.GetFormattedExternalCalibrationComments),
-                new ReportColumn<AssetModel>("Last Self-Calibration Date", AssetReportHelper.GetFormattedLatestSelfCalibrationDate),
-                new ReportColumn<AssetModel>("Self-Calibration Is Limited", AssetReportHelper.GetFormattedSelfCalibrationType),
-                new ReportColumn<AssetModel>("Self-Calibration Temperature (Celsius)", AssetReportHelper.GetFormattedSelfCalibrationTemperature)
+                new ReportColumn<AssetModel>(ReportPolicyConstants.MinionIdColumnName, a => a.Location.MinionId),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.SystemColumnName, a => a.Location.SystemName),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.ConnectionColumnName, a => AssetReportHelper.GetFormattedConnection(a.Location.State)),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.NameColumnName, AssetReportHelper.GetFormattedName),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.VendorColumnName, a => a.VendorName),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.ModelColumnName, a => a.ModelName),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.SerialNumberColumnName, a => a.SerialNumber),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.SlotNumberColumnName, AssetReportHelper.GetFormattedSlotNumber),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.PresenceColumnName, a => a.Location.State.AssetPresence.ToString()),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.LatestExternalCalibrationDateColumnName, AssetReportHelper.GetFormattedLatestExternalCalibrationDate),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.ExternalCalibrationNextDateColumnName, AssetReportHelper.GetFormattedNextExternalCalibrationDate),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.RecommendedExternalCalibrationIntervalColumnName, AssetReportHelper.GetFormattedExternalCalibrationInterval),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.ExternalCalibrationTemperatureColumnName, AssetReportHelper.GetFormattedExternalCalibrationTemperature),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.ExternalCalibrationIsLimitedColumnName, AssetReportHelper.GetFormattedExternalCalibrationType),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.ExternalCalibrationCommentsColumnName, AssetReportHelper.GetFormattedExternalCalibrationComments),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.LatestSelfCalibrationDateColumnName, AssetReportHelper.GetFormattedLatestSelfCalibrationDate),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.SelfCalibrationIsLimitedColumnName, AssetReportHelper.GetFormattedSelfCalibrationType),
+                new ReportColumn<AssetModel>(ReportPolicyConstants.SelfCalibrationTemperatureColumnName, AssetReportHelper.GetFormattedSelfCalibrationTemperature)
             };
         }
 
         /// <summary>
         /// The report's display name is a fixed string shared by every instance of this policy.
         /// </summary>
-        public string ReportName => "Calibrated Assets Report";
+        public string ReportName => ReportPolicyConstants.CalibratedAssetReportName;
 
         /// <summary>
         /// Headings are derived from ReportProperties, so they cannot drift from the column order.

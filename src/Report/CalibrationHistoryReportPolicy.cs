@@ -19,23 +19,23 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
         {
             ReportProperties = new List<ReportColumn<CalibrationHistoryReportModel>>()
             {
-                new ReportColumn<CalibrationHistoryReportModel>("Name", h => h.AssetName),
-                new ReportColumn<CalibrationHistoryReportModel>("Calibration Date", h => AssetReportHelper.GetFormattedCalibrationDate(h.HistoryItem)),
-                new ReportColumn<CalibrationHistoryReportModel>("Calibration Type", h => h.HistoryItem.CalibrationType.ToString()),
-                new ReportColumn<CalibrationHistoryReportModel>("External Calibration Recommended Interval (Months)", h => AssetReportHelper.GetFormattedRecommendedInterval(h.HistoryItem)),
-                new ReportColumn<CalibrationHistoryReportModel>("Recommended Calibration Date", h => AssetReportHelper.GetFormattedExternalCalibrationNextDate(h.HistoryItem)),
-                new ReportColumn<CalibrationHistoryReportModel>("Calibration Entry", h => h.HistoryItem.CalibrationMode.ToString()),
-                new ReportColumn<CalibrationHistoryReportModel>("User", h => h.HistoryItem.User?.DisplayName),
-                new ReportColumn<CalibrationHistoryReportModel>("Temperature (Celsius)", h => AssetReportHelper.GetFormattedCalibrationTemperature(h.HistoryItem)),
-                new ReportColumn<CalibrationHistoryReportModel>("Is Limited", h => AssetReportHelper.GetFormattedCalibrationIsLimited(h.HistoryItem)),
-                new ReportColumn<CalibrationHistoryReportModel>("Comments", h => h.HistoryItem.Comments)
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.NameColumnName, h => h.AssetName),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.CalibrationDateColumnName, h => AssetReportHelper.GetFormattedCalibrationDate(h.HistoryItem)),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.CalibrationTypeColumnName, h => h.HistoryItem.CalibrationType.ToString()),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.RecommendedExternalCalibrationIntervalColumnName, h => AssetReportHelper.GetFormattedRecommendedInterval(h.HistoryItem)),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.ExternalCalibrationNextDateColumnName, h => AssetReportHelper.GetFormattedExternalCalibrationNextDate(h.HistoryItem)),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.CalibrationEntryColumnName, h => h.HistoryItem.CalibrationMode.ToString()),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.UserColumnName, h => h.HistoryItem.User?.DisplayName),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.TemperatureColumnName, h => AssetReportHelper.GetFormattedCalibrationTemperature(h.HistoryItem)),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.IsLimitedColumnName, h => AssetReportHelper.GetFormattedCalibrationIsLimited(h.HistoryItem)),
+                new ReportColumn<CalibrationHistoryReportModel>(ReportPolicyConstants.CommentsColumnName, h => h.HistoryItem.Comments)
             };
         }
 
         /// <summary>
         /// The report's display name is a fixed string shared by every instance of this policy.
         /// </summary>
-        public string ReportName => "Calibration History Report";
+        public string ReportName => ReportPolicyConstants.CalibrationHistoryReportName;
 
         public IEnumerable<ReportColumn<CalibrationHistoryReportModel>> ReportProperties { get; }
 

@@ -15,19 +15,19 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
             // asset report names so the columns compare directly.
             ReportProperties = new List<ReportColumn<LocationHistoryReportModel>>()
             {
-                new ReportColumn<LocationHistoryReportModel>("Name", h => h.AssetName),
-                new ReportColumn<LocationHistoryReportModel>("Timestamp", h => AssetReportHelper.GetFormattedTimestampFromLocation(h.HistoryItem)),
-                new ReportColumn<LocationHistoryReportModel>("System", h => h.HistoryItem.SystemName),
-                new ReportColumn<LocationHistoryReportModel>("Connection", h => AssetReportHelper.GetFormattedConnection(h.HistoryItem.State)),
-                new ReportColumn<LocationHistoryReportModel>("Minion Id", h => h.HistoryItem.MinionId),
-                new ReportColumn<LocationHistoryReportModel>("Resource URI", h => h.HistoryItem.ResourceUri),
-                new ReportColumn<LocationHistoryReportModel>("Parent", h => h.HistoryItem.Parent),
-                new ReportColumn<LocationHistoryReportModel>("Slot Number", h => AssetReportHelper.GetFormattedSlotNumber(h.HistoryItem)),
-                new ReportColumn<LocationHistoryReportModel>("Presence", h => h.HistoryItem.State.AssetPresence.ToString())
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.NameColumnName, h => h.AssetName),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.TimestampColumnName, h => AssetReportHelper.GetFormattedTimestampFromLocation(h.HistoryItem)),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.SystemColumnName, h => h.HistoryItem.SystemName),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.ConnectionColumnName, h => AssetReportHelper.GetFormattedConnection(h.HistoryItem.State)),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.MinionIdColumnName, h => h.HistoryItem.MinionId),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.ResourceUriColumnName, h => h.HistoryItem.ResourceUri),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.ParentColumnName, h => h.HistoryItem.Parent),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.SlotNumberColumnName, h => AssetReportHelper.GetFormattedSlotNumber(h.HistoryItem)),
+                new ReportColumn<LocationHistoryReportModel>(ReportPolicyConstants.PresenceColumnName, h => h.HistoryItem.State.AssetPresence.ToString())
             };
         }
 
-        public string ReportName => "Location History Report";
+        public string ReportName => ReportPolicyConstants.LocationHistoryReportName;
 
         public IEnumerable<ReportColumn<LocationHistoryReportModel>> ReportProperties { get; }
 
