@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using NationalInstruments.Internal;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Asset;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Availability;
@@ -136,11 +137,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
                 { "v1", new V1Operations(privileges) }
             };
 
-            // This fixed string is the version reported by the root endpoint. It is not read from
-            // the assembly, so it must be edited by hand.
-            var assemblyVersion = "18.5.0.55240";
-            var rootEndpointResponse = new RootEndpointResponse() { Version = assemblyVersion, VersionDictionary = versionDictionary };
-            return rootEndpointResponse;
+            return new RootEndpointResponse() { Version = NIAssemblyInfo.FileVersion, VersionDictionary = versionDictionary };
         }
 
         private HttpResponse HandleHttpGetVersion(HttpRequest request, RouteMatch routeMatch)
@@ -324,7 +321,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
                 case ResponseDestination.Download:
                     // For a download, the file name goes in a custom "Filename" header and the raw
                     // report content becomes the response body. No JSON wrapper is used.
-                    var customHeaders = HttpHeaderHelper.CreateHeader("Filename", reportFile.Name);
+                    var customHeaders = HttpHeaderHelper.CreateHeader(HttpHeaderHelper.Filename, reportFile.Name);
                     var httpResponse = HttpUtility.CreateHttpResponse(request, HttpStatusCode.OK, customHeaders.ToEnumerable());
                     httpResponse.Body = reportFile.Content;
                     return httpResponse;
@@ -616,20 +613,18 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
         /// </summary>
         private HttpError CreateHttpErrorsFromErrorModels(ErrorModel errorModel)
         {
-            var platformError = errorModel.ErrorCode.ToString();
+            var errorName = errorModel.ErrorCode.ToString();
             // Error codes without a numeric code are reported as -1.
             var numericCode = errorModel.ErrorCode.NumericCode.GetValueOrDefault(-1);
             var errorMessage = errorModel.Message;
             var errorArguments = errorModel.Args;
 
-            var httpError = new HttpError(platformError, errorMessage, numericCode, errorArguments.ToList())
+            return new HttpError(errorName, errorMessage, numericCode, errorArguments.ToList())
             {
                 ResourceType = errorModel.ResourceType,
                 ResourceId = errorModel.ResourceId,
                 InnerErrors = CreateInnerErrors(errorModel)
             };
-
-            return httpError;
         }
 
         /// <summary>
