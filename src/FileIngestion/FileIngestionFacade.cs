@@ -35,7 +35,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.FileIngestion
             var properties = new Dictionary<string, string>
             {
                 { FileIngestionNameMetadataKey, fileName },
-                { FileIngestionSourceMetadataKey, "AssetPerformanceManagement" }
+                { FileIngestionSourceMetadataKey, AssetPerformanceManagementService.Name }
             };
             return _fileIngestionSender.SendFile(fileData, fileName, properties, out id);
         }

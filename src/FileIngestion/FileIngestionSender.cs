@@ -123,13 +123,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.FileIngestion
             return CheckResponseForErrors(sendMetadataResponse);
         }
 
-        private Error CheckResponseForErrors(FileSendResponse sendMetadataResponse)
+        private Error CheckResponseForErrors(FileSendResponse response)
         {
-            if (sendMetadataResponse == null)
+            if (response == null)
             {
                 return new Error(AssetPerformanceManagementServiceErrorCodes.FileUploadTimedOut);
             }
-            return sendMetadataResponse.HasError ? sendMetadataResponse.Error : null;
+            return response.HasError ? response.Error : null;
         }
 
         private void LogSendMetadataError(string fileName, Dictionary<string, string> properties, Error sendMetadataError)
@@ -217,10 +217,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.FileIngestion
             // Sized to the remainder so the final packet carries no stale bytes from the reused
             // buffer.
             packet = new byte[lastPacketSize];
-            var sendLastPacketError = ReadFromStream(stream, packet, lastPacketSize);
-            if (sendLastPacketError != null)
+            var readError = ReadFromStream(stream, packet, lastPacketSize);
+            if (readError != null)
             {
-                return sendLastPacketError;
+                return readError;
             }
 
             // Numbered after the full packets and flagged as last.

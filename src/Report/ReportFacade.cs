@@ -295,8 +295,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
             // from the end.
             var locationHistory = _dataStoreWrapper.LocationHistoryDataStore.GetEntireLocationHistoryForAsset(assetIdentifier).OrderByDescending((h) => h.CreatedDate).ToArray();
             var locationHistoryWithoutDuplicates = RemoveConsecutiveDuplicateSystemConnectionEntries(locationHistory);
-            var calibrationHistoryModels = MapEntriesToLocationHistoryModels(locationHistoryWithoutDuplicates);
-            return calibrationHistoryModels.Select((h) => new LocationHistoryReportModel(assetName, h));
+            var locationHistoryModels = MapEntriesToLocationHistoryModels(locationHistoryWithoutDuplicates);
+            return locationHistoryModels.Select((h) => new LocationHistoryReportModel(assetName, h));
             
         }
 
@@ -354,10 +354,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
                    SystemsManagementHelper.IsSystemConnected(first.AssetState.SystemConnection) == SystemsManagementHelper.IsSystemConnected(second.AssetState.SystemConnection);
         }
 
-        private IEnumerable<LocationHistoryModel> MapEntriesToLocationHistoryModels(IEnumerable<Repository.Location.Model.LocationHistoryEntry> calibrationHistoryEntries)
+        private IEnumerable<LocationHistoryModel> MapEntriesToLocationHistoryModels(IEnumerable<Repository.Location.Model.LocationHistoryEntry> locationHistoryEntries)
         {
             var locationHistoryMapper = LocationHistoryModel.CreateMapper();
-            return calibrationHistoryEntries.Select(locationHistoryMapper.MapTo);
+            return locationHistoryEntries.Select(locationHistoryMapper.MapTo);
         }
     }
 }

@@ -31,7 +31,6 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
         /// <returns>The generated csv file as a byte array.</returns>
         private byte[] GenerateReportContent(IEnumerable<T> reportData)
         {
-            byte[] resultArray;
             // The StreamWriter uses its default UTF-8 encoding without a byte-order mark.
             var memoryStream = new MemoryStream();
             var streamWriter = new StreamWriter(memoryStream);
@@ -50,9 +49,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Report
 
                 // The bytes are copied out inside the using block, before disposing the CSV writer
                 // closes the underlying streams.
-                resultArray = memoryStream.ToArray();
+                return memoryStream.ToArray();
             }
-            return resultArray;
         }
 
         /// <summary>
