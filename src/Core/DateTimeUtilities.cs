@@ -114,7 +114,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
             // The remainder is taken from these whole seconds next.
             UInt64 secondsSince0001 = (UInt64)ticksSince0001 / TicksConversionUnit;
             UInt64 sysApiSeconds = secondsSince0001 + OffsetBetween0001And1904;
-            double remainderInSeconds = ((double)(ticksSince0001 - (long)(secondsSince0001 * TicksConversionUnit)) / (double)TicksConversionUnit);
+            double remainderInSeconds = ((double)(ticksSince0001 - (long)(secondsSince0001 * TicksConversionUnit)) / TicksConversionUnit);
             // The fraction is scaled to 2^64 units; 0.5 s becomes 0x80000000 in the high fraction
             // word.
             UInt64 sysApiSecondFraction = (UInt64)(Math.Pow(2, 64) * remainderInSeconds);

@@ -440,7 +440,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
                 return;
             }
 
-            setter((bool?) null);
+            setter(null);
         }
 
         private static void TrySetDate<T>(Func<DateTime, T> setter, string value)

@@ -150,12 +150,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
 
         private string GetProvidesLinkName(PropertyBagWithResourceUri assetBag)
         {
-            return (string)assetBag.Bag.GetPropertyOrDefault(AttributeTag.ProvidesLinkName, string.Empty);
+            return assetBag.Bag.GetPropertyOrDefault(AttributeTag.ProvidesLinkName, string.Empty);
         }
 
         private string GetDriverUserAlias(PropertyBagWithResourceUri assetBag)
         {
-            return (string)assetBag.Bag.GetPropertyOrDefault(AttributeTag.DriverUserAlias0, string.Empty);
+            return assetBag.Bag.GetPropertyOrDefault(AttributeTag.DriverUserAlias0, string.Empty);
         }
         
         private string GetParentNameFromConnectionMapping(PropertyBagWithResourceUri assetBag, IDictionary<string, string> possibleParents)
@@ -173,7 +173,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
 
         private string GetConnectsToLinkName(PropertyBagWithResourceUri assetBag)
         {
-            return (string)assetBag.Bag.GetPropertyOrDefault(AttributeTag.ConnectsToLinkName, string.Empty);
+            return assetBag.Bag.GetPropertyOrDefault(AttributeTag.ConnectsToLinkName, string.Empty);
         }
 
         /// <summary>
@@ -319,9 +319,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             // An asset must have a serial number, be a device and not be simulated. A missing
             // ItemIsDevice counts as false and excludes the bag; a missing SimulatedVirtual counts
             // as false and keeps it.
-            return !string.IsNullOrEmpty((string)assetBag.GetPropertyOrDefault(AttributeTag.SerialNumber, string.Empty)) &&
-                   (bool)assetBag.GetPropertyOrDefault(AttributeTag.ItemIsDevice, false) &&
-                   !(bool)assetBag.GetPropertyOrDefault(AttributeTag.SimulatedVirtual, false);
+            return !string.IsNullOrEmpty(assetBag.GetPropertyOrDefault(AttributeTag.SerialNumber, string.Empty)) &&
+                   assetBag.GetPropertyOrDefault(AttributeTag.ItemIsDevice, false) &&
+                   !assetBag.GetPropertyOrDefault(AttributeTag.SimulatedVirtual, false);
         }
 
         /// <summary>
@@ -382,25 +382,25 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         /// </returns>
         private string ComputeAssetIdentifier(IReadOnlyPropertyBag assetBag)
         {
-            // The casts below throw InvalidCastException, not InvalidOperationException, if a
+            // The reads below throw InvalidCastException, not InvalidOperationException, if a
             // property has an unexpected type, and the caller's catch does not handle that.
             var modelNumber = assetBag.GetModelNumberOrDefault();
             var modelName = assetBag.GetPropertyOrDefault(AttributeTag.ModelName, string.Empty);
             var serialNumber = assetBag.GetPropertyOrDefault(AttributeTag.SerialNumber, string.Empty);
-            var vendorNumber = assetBag.GetPropertyOrDefault(AttributeTag.VendorNumber, (uint)0);
+            var vendorNumber = assetBag.GetPropertyOrDefault(AttributeTag.VendorNumber, 0u);
             var vendorName = assetBag.GetPropertyOrDefault(AttributeTag.VendorName, string.Empty);
             // A bag without a bus type gets 0, which is cast to AttrBusType like any other stored
             // value.
-            var busType = (AttrBusType)(uint)assetBag.GetPropertyOrDefault(AttributeTag.ProvidesBusType, (uint)0);
+            var busType = (AttrBusType)assetBag.GetPropertyOrDefault(AttributeTag.ProvidesBusType, 0u);
 
             var builder = new AssetIdentifierBuilder();
 
             return builder
-                .WithModelName((string)modelName)
+                .WithModelName(modelName)
                 .WithModelNumber(modelNumber)
-                .WithSerialNumber((string)serialNumber)
-                .WithVendorName((string)vendorName)
-                .WithVendorNumber((uint)vendorNumber)
+                .WithSerialNumber(serialNumber)
+                .WithVendorName(vendorName)
+                .WithVendorNumber(vendorNumber)
                 .WithBusType(busType)
                 .Build();
         }
@@ -420,7 +420,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             // A bag with no IsPresentStatus defaults to Present, so assets of unknown presence are
             // counted as present.
             const int present = (int) IsPresentStatus.Present;
-            var presentStatusFromBag = (int) resourceBag.Bag.GetPropertyOrDefault(AttributeTag.IsPresentStatus, present);
+            var presentStatusFromBag = resourceBag.Bag.GetPropertyOrDefault(AttributeTag.IsPresentStatus, present);
             return presentStatusFromBag == present;
         }
     }

@@ -84,12 +84,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             // Absent properties fall back to 0 or empty, which Build then rejects rather than
             // producing a partial key.
             _modelNumber = assetBag.GetModelNumberOrDefault(0);
-            _modelName = (string)assetBag.GetPropertyOrDefault(AttributeTag.ModelName, string.Empty);
-            _serialNumber = (string)assetBag.GetPropertyOrDefault(AttributeTag.SerialNumber, string.Empty);
-            _vendorNumber = (uint)assetBag.GetPropertyOrDefault(AttributeTag.VendorNumber, 0u);
-            _vendorName = (string)assetBag.GetPropertyOrDefault(AttributeTag.VendorName, string.Empty);
-            // Read as uint first because the enum cast needs the unboxed uint value.
-            _busType = (AttrBusType)(uint)assetBag.GetPropertyOrDefault(AttributeTag.ProvidesBusType, (uint)0);
+            _modelName = assetBag.GetPropertyOrDefault(AttributeTag.ModelName, string.Empty);
+            _serialNumber = assetBag.GetPropertyOrDefault(AttributeTag.SerialNumber, string.Empty);
+            _vendorNumber = assetBag.GetPropertyOrDefault(AttributeTag.VendorNumber, 0u);
+            _vendorName = assetBag.GetPropertyOrDefault(AttributeTag.VendorName, string.Empty);
+            // Read as uint, the enum's underlying type, then cast to the enum.
+            _busType = (AttrBusType)assetBag.GetPropertyOrDefault(AttributeTag.ProvidesBusType, 0u);
             return this;
         }
 

@@ -490,26 +490,26 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 // identifier is computed from those defaults rather than failing on null.
                 WithIdentification(
                     SysApiUtilities.GetModelNumberOrDefault(assetBag, 0u),
-                    (string)assetBag.GetPropertyOrDefault(AttributeTag.ModelName, string.Empty),
-                    (string)assetBag.GetPropertyOrDefault(AttributeTag.SerialNumber, string.Empty),
-                    (uint)assetBag.GetPropertyOrDefault(AttributeTag.VendorNumber, 0u),
-                    (string)assetBag.GetPropertyOrDefault(AttributeTag.VendorName, string.Empty),
-                    (AttrBusType)(uint)assetBag.GetPropertyOrDefault(AttributeTag.ProvidesBusType, 0u));
+                    assetBag.GetPropertyOrDefault(AttributeTag.ModelName, string.Empty),
+                    assetBag.GetPropertyOrDefault(AttributeTag.SerialNumber, string.Empty),
+                    assetBag.GetPropertyOrDefault(AttributeTag.VendorNumber, 0u),
+                    assetBag.GetPropertyOrDefault(AttributeTag.VendorName, string.Empty),
+                    (AttrBusType)assetBag.GetPropertyOrDefault(AttributeTag.ProvidesBusType, 0u));
 
                 // Assets built from reported data are always classed as discovered. An existing
                 // class is overwritten if this builder was first filled with From.
                 WithAssetClass(AssetClassEntry.Discovered);
-                WithAssetName((string)assetBag.GetPropertyOrDefault(AttributeTag.DriverUserAlias0, string.Empty));
+                WithAssetName(assetBag.GetPropertyOrDefault(AttributeTag.DriverUserAlias0, string.Empty));
                 WithTemperatureSensors(CreateTemperatureSensorInfos(
                     assetBag,
                     AttributeTag.SensorTempCount,
                     AttributeTag.SensorTempName0,
                     AttributeTag.SensorTempReading0));
-                WithFirmwareVersion((string)assetBag.GetPropertyOrDefault(AttributeTag.FirmwareRevision, string.Empty));
-                WithHardwareVersion((string)assetBag.GetPropertyOrDefault(AttributeTag.HardwareRevision, string.Empty));
+                WithFirmwareVersion(assetBag.GetPropertyOrDefault(AttributeTag.FirmwareRevision, string.Empty));
+                WithHardwareVersion(assetBag.GetPropertyOrDefault(AttributeTag.HardwareRevision, string.Empty));
                 WithVisaResourceName(GetVisaResourceName(assetBag));
                 WithLastUpdatedDate(createdDate);
-                WithIsNIAsset((bool)assetBag.GetPropertyOrDefault(AttributeTag.IsProductNI, false));
+                WithIsNIAsset(assetBag.GetPropertyOrDefault(AttributeTag.IsProductNI, false));
             }
 
             private string GetVisaResourceName(IReadOnlyPropertyBag assetBag)
@@ -519,13 +519,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 // DriverProgName0 + i and DriverItemName0 + i. The first driver named "ni-visa"
                 // wins. If none matches, or the count is 0, the result is an empty string, not
                 // null.
-                for (var i = 0; i < (int)numberOfDrivers; i++)
+                for (var i = 0; i < numberOfDrivers; i++)
                 {
-                    var driverProgName = (string)assetBag.GetPropertyOrDefault(AttributeTag.DriverProgName0 + i, string.Empty);
+                    var driverProgName = assetBag.GetPropertyOrDefault(AttributeTag.DriverProgName0 + i, string.Empty);
 
                     if (driverProgName == "ni-visa")
                     {
-                        return (string)assetBag.GetPropertyOrDefault(AttributeTag.DriverItemName0 + i, string.Empty);
+                        return assetBag.GetPropertyOrDefault(AttributeTag.DriverItemName0 + i, string.Empty);
                     }
                 }
 
@@ -540,11 +540,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 // less yields an empty list.
                 var count = assetBag.GetPropertyOrDefault(tempCountTag, 0);
                 var infos = new List<SensorTemperatureEntry>();
-                for (var i = 0; i < (int)count; i++)
+                for (var i = 0; i < count; i++)
                 {
                     infos.Add(new SensorTemperatureEntry(
-                        name: (string)assetBag.GetPropertyOrDefault(tempName0Tag + i, string.Empty),
-                        reading: (double)assetBag.GetPropertyOrDefault(tempReading0Tag + i, double.NaN)));
+                        name: assetBag.GetPropertyOrDefault(tempName0Tag + i, string.Empty),
+                        reading: assetBag.GetPropertyOrDefault(tempReading0Tag + i, double.NaN)));
                 }
 
                 return infos;
@@ -555,7 +555,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             {
                 // When the bag has no presence status, the value 1 is assumed.
                 var isPresent =
-                    (IsPresentStatus)(int)propertyBagWithResourceUri.Bag.GetPropertyOrDefault(
+                    (IsPresentStatus)propertyBagWithResourceUri.Bag.GetPropertyOrDefault(
                         AttributeTag.IsPresentStatus,
                         1);
 
@@ -569,7 +569,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     .WithParent(parentName)
                     .WithResourceUri(propertyBagWithResourceUri.ResourceUri)
                     .WithSystemName(systemName)
-                    .WithSlotNumber((int)propertyBagWithResourceUri.Bag.GetPropertyOrDefault(AttributeTag.SlotNumber,
+                    .WithSlotNumber(propertyBagWithResourceUri.Bag.GetPropertyOrDefault(AttributeTag.SlotNumber,
                         -1))
                     .WithState(new AssetStateEntry(connectionState, isPresent))
                     .WithCreatedDate(createdDate)
@@ -588,21 +588,21 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 var supportsSelfCalibration = false;
                 if (assetBag.ContainsProperty(AttributeTag.CalIntSupport))
                 {
-                    supportsSelfCalibration = (bool)assetBag.GetPropertyOrDefault(AttributeTag.CalIntSupport, false);
+                    supportsSelfCalibration = assetBag.GetPropertyOrDefault(AttributeTag.CalIntSupport, false);
                     WithSupportsSelfCalibration(supportsSelfCalibration);
                 }
 
                 var supportsExternalCalibration = false;
                 if (assetBag.ContainsProperty(AttributeTag.CalExtSupport))
                 {
-                    supportsExternalCalibration = (bool)assetBag.GetPropertyOrDefault(AttributeTag.CalExtSupport, false);
+                    supportsExternalCalibration = assetBag.GetPropertyOrDefault(AttributeTag.CalExtSupport, false);
                     WithSupportsExternalCalibration(supportsExternalCalibration);
                 }
 
                 if (assetBag.ContainsProperty(AttributeTag.SupportCalAny))
                 {
                     var supportsAnyCalibration = assetBag.GetPropertyOrDefault(AttributeTag.SupportCalAny, false);
-                    WithSupportsAnyCalibration((bool)supportsAnyCalibration);
+                    WithSupportsAnyCalibration(supportsAnyCalibration);
                 }
 
                 // A history entry is only attempted when support was reported as true. When the
@@ -636,14 +636,14 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 // default used when the tag is missing, means no usable record, and null is
                 // returned. The caller then leaves any existing self calibration on the builder
                 // untouched.
-                if ((DateTime)lastCalibrationDate > DateTimeUtilities.MinimumValidCalibrationDate)
+                if (lastCalibrationDate > DateTimeUtilities.MinimumValidCalibrationDate)
                 {
                     var identifier = ComputeAssetIdentifier();
                     return CalibrationHistoryEntry.CreateBuilder()
                         .WithAssetIdentifier(identifier)
                         .WithTemperatureSensors(CreateSelfCalibrationTemperatureInfo(assetBag))
-                        .WithIsLimited((bool)assetBag.GetPropertyOrDefault(AttributeTag.CalIntLastLimited, false))
-                        .WithCalibrationDate((DateTime)lastCalibrationDate)
+                        .WithIsLimited(assetBag.GetPropertyOrDefault(AttributeTag.CalIntLastLimited, false))
+                        .WithCalibrationDate(lastCalibrationDate)
                         .WithCalibrationType(CalibrationTypeEntry.SelfCalibration)
                         .WithCreatedDate(createdDate)
                         .Build();
@@ -667,7 +667,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
 
                 var singleSensor = assetBag.GetPropertyOrDefault(AttributeTag.CalIntLastTempC, double.NaN);
                 return EnumerableHelper.ToEnumerable(
-                    new SensorTemperatureEntry(string.Empty, (double)singleSensor));
+                    new SensorTemperatureEntry(string.Empty, singleSensor));
             }
 
             private CalibrationHistoryEntry CreateExternalCalibrationEntry(IReadOnlyPropertyBag assetBag,
@@ -677,22 +677,22 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     DateTimeUtilities.MinimumValidCalibrationDate);
                 // The same rule applies as for self calibration: times not after the minimum valid
                 // date yield null, and a previously set external calibration is left in place.
-                if ((DateTime)lastCalibrationDate > DateTimeUtilities.MinimumValidCalibrationDate)
+                if (lastCalibrationDate > DateTimeUtilities.MinimumValidCalibrationDate)
                 {
                     var identifier = ComputeAssetIdentifier();
                     return CalibrationHistoryEntry.CreateBuilder()
                         .WithAssetIdentifier(identifier)
                         .WithTemperatureSensors(CreateExternalCalibrationTemperatureSensorInfos(assetBag))
-                        .WithIsLimited((bool)assetBag.GetPropertyOrDefault(AttributeTag.CalExtLastLimited, false))
-                        .WithCalibrationDate((DateTime)lastCalibrationDate)
+                        .WithIsLimited(assetBag.GetPropertyOrDefault(AttributeTag.CalExtLastLimited, false))
+                        .WithCalibrationDate(lastCalibrationDate)
                         .WithCalibrationType(CalibrationTypeEntry.ExternalCalibration)
                         .WithOperator(new OperatorEntry(string.Empty, string.Empty))
-                        .WithComments((string)assetBag.GetPropertyOrDefault(AttributeTag.CalMiscComments, string.Empty))
-                        .WithChecksum((string)assetBag.GetPropertyOrDefault(AttributeTag.CalExtChecksum, string.Empty))
-                        .WithRecommendedInterval((int)assetBag.GetPropertyOrDefault(AttributeTag.CalExtRecommendedInterval, -1))
-                        .WithNextRecommendedDate((DateTime)assetBag.GetPropertyOrDefault(AttributeTag.CalExtNextTime, default(DateTime)))
-                        .WithSupportsLimited((bool)assetBag.GetPropertyOrDefault(AttributeTag.CalExtSupportsLimited, false))
-                        .WithSupportsWrite((bool)assetBag.GetPropertyOrDefault(AttributeTag.CalExtSupportsWrite, false))
+                        .WithComments(assetBag.GetPropertyOrDefault(AttributeTag.CalMiscComments, string.Empty))
+                        .WithChecksum(assetBag.GetPropertyOrDefault(AttributeTag.CalExtChecksum, string.Empty))
+                        .WithRecommendedInterval(assetBag.GetPropertyOrDefault(AttributeTag.CalExtRecommendedInterval, -1))
+                        .WithNextRecommendedDate(assetBag.GetPropertyOrDefault(AttributeTag.CalExtNextTime, default(DateTime)))
+                        .WithSupportsLimited(assetBag.GetPropertyOrDefault(AttributeTag.CalExtSupportsLimited, false))
+                        .WithSupportsWrite(assetBag.GetPropertyOrDefault(AttributeTag.CalExtSupportsWrite, false))
                         .WithCreatedDate(createdDate)
                         .Build();
                 }
@@ -707,7 +707,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 var temperatureSensors = new List<SensorTemperatureEntry>();
 
                 var temperature = assetBag.GetPropertyOrDefault(AttributeTag.CalExtLastTempC, double.NaN);
-                var infoForSensor1 = new SensorTemperatureEntry(string.Empty, (double)temperature);
+                var infoForSensor1 = new SensorTemperatureEntry(string.Empty, temperature);
                 temperatureSensors.Add(infoForSensor1);
 
                 return temperatureSensors;
