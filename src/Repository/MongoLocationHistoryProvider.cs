@@ -24,13 +24,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository
 
             var systemConnectionIndex = new MongoIndexSpecification<LocationHistoryEntry>(
                     Builders<LocationHistoryEntry>.IndexKeys.Ascending(t => t.AssetState.SystemConnection),
-                    $"{nameof(LocationHistoryEntry.AssetState.SystemConnection)}"
+                    nameof(LocationHistoryEntry.AssetState.SystemConnection)
                 );
             CreateIndex(systemConnectionIndex);
 
             var assetPresenceIndex = new MongoIndexSpecification<LocationHistoryEntry>(
                     Builders<LocationHistoryEntry>.IndexKeys.Ascending(t => t.AssetState.AssetPresence),
-                    $"{nameof(LocationHistoryEntry.AssetState.AssetPresence)}"
+                    nameof(LocationHistoryEntry.AssetState.AssetPresence)
                 );
             CreateIndex(assetPresenceIndex);
 

@@ -496,9 +496,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
 
         private bool IsAnyNotInferedPropertySet(LocationHistoryEntry locationEntry)
         {
-            // -1 is the slot number's unset value here, since only a parsed LocationSlotNumber
-            // changes it. A null parent or resource URI means the report did not carry that key.
-            return locationEntry.SlotNumber != -1 || locationEntry.Parent != null || locationEntry.ResourceUri != null;
+            // The slot number stays unset unless a parsed LocationSlotNumber changes it. A null
+            // parent or resource URI means the report did not carry that key.
+            return locationEntry.SlotNumber != LocationHistoryEntry.UnsetSlotNumber || locationEntry.Parent != null || locationEntry.ResourceUri != null;
         }
 
         private bool AreInferedPropertiesEqual(LocationHistoryEntry location1, LocationHistoryEntry location2)

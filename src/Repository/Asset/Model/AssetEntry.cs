@@ -570,7 +570,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     .WithResourceUri(propertyBagWithResourceUri.ResourceUri)
                     .WithSystemName(systemName)
                     .WithSlotNumber(propertyBagWithResourceUri.Bag.GetPropertyOrDefault(AttributeTag.SlotNumber,
-                        -1))
+                        LocationHistoryEntry.UnsetSlotNumber))
                     .WithState(new AssetStateEntry(connectionState, isPresent))
                     .WithCreatedDate(createdDate)
                     .Build();

@@ -2,6 +2,7 @@ using System;
 using System.Linq.Expressions;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Core.Specifications;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Model;
+using NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Location.Model;
 using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessageObjects;
 
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Specifications
@@ -28,15 +29,15 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                 case QueryOperator.Equal:
                     return asset => asset.Location.SlotNumber.Equals(_slotNumber);
                 case QueryOperator.Unequal:
-                    return asset => asset.Location.SlotNumber != -1 && !asset.Location.SlotNumber.Equals(_slotNumber);
+                    return asset => asset.Location.SlotNumber != LocationHistoryEntry.UnsetSlotNumber && !asset.Location.SlotNumber.Equals(_slotNumber);
                 case QueryOperator.GreaterThan:
-                    return asset => asset.Location.SlotNumber != -1 && asset.Location.SlotNumber > _slotNumber;
+                    return asset => asset.Location.SlotNumber != LocationHistoryEntry.UnsetSlotNumber && asset.Location.SlotNumber > _slotNumber;
                 case QueryOperator.GreaterThanOrEqual:
-                    return asset => asset.Location.SlotNumber != -1 && asset.Location.SlotNumber >= _slotNumber;
+                    return asset => asset.Location.SlotNumber != LocationHistoryEntry.UnsetSlotNumber && asset.Location.SlotNumber >= _slotNumber;
                 case QueryOperator.LessThan:
-                    return asset => asset.Location.SlotNumber != -1 && asset.Location.SlotNumber < _slotNumber;
+                    return asset => asset.Location.SlotNumber != LocationHistoryEntry.UnsetSlotNumber && asset.Location.SlotNumber < _slotNumber;
                 case QueryOperator.LessThanOrEqual:
-                    return asset => asset.Location.SlotNumber != -1 && asset.Location.SlotNumber <= _slotNumber;               
+                    return asset => asset.Location.SlotNumber != LocationHistoryEntry.UnsetSlotNumber && asset.Location.SlotNumber <= _slotNumber;               
                 default:
                     // Any operator besides the six comparisons throws when the expression is
                     // built.
