@@ -24,8 +24,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository
     {
       // The third argument marks this index unique, so two assets cannot share an identifier and
       // upserts keyed on it cannot create duplicates.
-      var nameHashSpecification = new MongoIndexSpecification<AssetEntry>(Builders<AssetEntry>.IndexKeys.Ascending(t => t.AssetIdentifier), "AssetIdentifier", true);
-      CreateIndex(nameHashSpecification);
+      var assetIdentifierSpecification = new MongoIndexSpecification<AssetEntry>(Builders<AssetEntry>.IndexKeys.Ascending(t => t.AssetIdentifier), "AssetIdentifier", true);
+      CreateIndex(assetIdentifierSpecification);
 
       var supportsAnyCalibrationSpecification = new MongoIndexSpecification<AssetEntry>(Builders<AssetEntry>.IndexKeys.Ascending(t => t.SupportsAnyCalibration), "SupportsAnyCalibration");
       CreateIndex(supportsAnyCalibrationSpecification);
@@ -46,13 +46,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository
 
     private MongoUpdateOperation<AssetEntry> CreateUpdateOperationForAsset(AssetEntry updatedItem, bool isUpsert)
     {
-      var filter = GetUnqiueIdentifierFilterDefintion(updatedItem);
+      var filter = GetUniqueIdentifierFilterDefinition(updatedItem);
       var update = ToUpdateDefinition(updatedItem);
 
       return new MongoUpdateOperation<AssetEntry>(filter, update, isUpsert);
     }
 
-    private FilterDefinition<AssetEntry> GetUnqiueIdentifierFilterDefintion(AssetEntry asset)
+    private FilterDefinition<AssetEntry> GetUniqueIdentifierFilterDefinition(AssetEntry asset)
     {
       return Builders<AssetEntry>.Filter.Where(a => a.AssetIdentifier == asset.AssetIdentifier);
     }
@@ -176,7 +176,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository
 
     private MongoUpdateOperation<AssetEntry> CreateUpdateOperationForAsset(AssetEntry updatedItem, bool isUpsert, IEnumerable<UpdatableAssetProperty> properties)
     {
-      var filter = GetUnqiueIdentifierFilterDefintion(updatedItem);
+      var filter = GetUniqueIdentifierFilterDefinition(updatedItem);
       var update = ToUpdateDefinition(updatedItem, properties);
 
       return new MongoUpdateOperation<AssetEntry>(filter, update, isUpsert);

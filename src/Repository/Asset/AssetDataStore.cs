@@ -250,8 +250,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             bool? supportsExternalCalibration = ShouldHaveCalibrationSupport(updatedAssetEntry.SupportsExternalCalibration, existingAssetEntry.ExternalCalibration);
             bool? supportsAnyCalibration = ShouldSupportAnyCalibration(supportsSelfCalibration, supportsExternalCalibration);
 
-            // Every key is added whatever its value, so null names, versions, keywords, properties
-            // or location from the report overwrite the stored values.
+            // AddUpdate skips null values, so null names, versions, keywords, properties or location
+            // from the report leave the stored values as they are.
             var updatableProperties = new List<KeyValuePair<UpdatableAssetProperty, object>>()
                 .AddUpdate(UpdatableAssetProperty.ExternalCalibration, externalEntry)
                 .AddUpdate(UpdatableAssetProperty.SelfCalibration, selfEntry)
@@ -463,16 +463,16 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
 
         private void HandleNonNIInformationPropertyChanges(AssetEntry.Builder builder, IEnumerable<KeyValuePair<UpdatableAssetProperty, object>> properties, AssetEntry assetEntry)
         {
-            var isNonNICalibration = properties.FirstOrDefault(p => p.Key == UpdatableAssetProperty.NonNIAssetSupportsCalibration);
+            var nonNICalibrationChange = properties.FirstOrDefault(p => p.Key == UpdatableAssetProperty.NonNIAssetSupportsCalibration);
             // Same default-pair check as for Location: only an explicit
             // NonNIAssetSupportsCalibration entry changes support. It runs after the
             // device-information step, so it overrides SupportsAnyCalibration and
             // SupportsExternalCalibration set there.
-            if (!isNonNICalibration.Equals(_nullUpdatableAssetProperty))
+            if (!nonNICalibrationChange.Equals(_nullUpdatableAssetProperty))
             {
                 // The value is unboxed as a non-nullable bool, so a caller must store a real bool
                 // under this key; a null value here throws.
-                var supportsCalibration = (bool)isNonNICalibration.Value;
+                var supportsCalibration = (bool)nonNICalibrationChange.Value;
                 builder.WithSupportsAnyCalibration(supportsCalibration);
                 builder.WithSupportsExternalCalibration(supportsCalibration);
             }

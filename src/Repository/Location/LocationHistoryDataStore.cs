@@ -36,7 +36,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Loca
                 // Loads every entry and groups in memory; the query runs lazily, so a
                 // FormatException during enumeration escapes this catch.
                 return _provider.GetAll()
-                    .GroupBy(asset => asset.AssetIdentifier)
+                    .GroupBy(entry => entry.AssetIdentifier)
                     .Select(GetLatestLocationFromGroup)
                     .Where(location => location != null && location.MinionId == minionId)
                     .Select(location => location.AssetIdentifier);

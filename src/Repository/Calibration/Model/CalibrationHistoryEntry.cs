@@ -71,8 +71,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Cali
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
 
-            // TemperatureSensors must be non-null on this side or SequenceEqual throws;
-            // CalibrationType must be non-null here as well.
+            // TemperatureSensors must be non-null on this side or SequenceEqual throws.
             return string.Equals(AssetIdentifier, other.AssetIdentifier) &&
                    TemperatureSensors.SequenceEqual(other.TemperatureSensors) &&
                    IsLimited == other.IsLimited &&
@@ -108,7 +107,6 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Cali
                 hashCode = (hashCode*397) ^ SupportsLimited.GetHashCode();
                 hashCode = (hashCode*397) ^ SupportsWrite.GetHashCode();
                 hashCode = (hashCode*397) ^ IsAutomaticEntryType.GetHashCode();
-                // Throws when CalibrationType is null, unlike the guarded reference fields.
                 hashCode = (hashCode*397) ^ CalibrationType.GetHashCode();
                 hashCode = (hashCode*397) ^ (Operator == null ? 0 : Operator.GetHashCode());
 
