@@ -52,7 +52,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
                 var locationBuilder = CreateAndInitializeLocationBuilder(broadcast.MinionId, systemName, minion.ConnectionInformation.State);
                 if (TryBuildAssetEntry(asset, locationBuilder, out var assetEntry))
                 {
-                    assetEntry = RevertLocationIfNewLocationWasInfered(assetEntry);
+                    assetEntry = RevertLocationIfNewLocationWasInferred(assetEntry);
                     InsertAssetInDataStore(assetEntry);
                     updatedAssetIdentifiers.Add(assetEntry.AssetIdentifier);
                 }
@@ -116,21 +116,21 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         {
             var assetProperties = assetUpdateProperties.Properties.ToList();
 
-            var assetEntry = CreateAssetBuilderWithIdentification(assetUpdateProperties.AssetIdentification);
+            var assetBuilder = CreateAssetBuilderWithIdentification(assetUpdateProperties.AssetIdentification);
             // The identifier is read from a build made right after identification, before any
             // other property is set. The location and calibration entries are all tied to this
             // value.
-            var assetIdentifier = GetAssetIdentifier(assetEntry);
-            ProcessAssetGeneralProperties(ref assetProperties, assetEntry);
-            ProcessLocation(ref assetProperties, locationBuilder, assetIdentifier, assetEntry);
-            ProcessSelfCalibrationProperties(ref assetProperties, assetIdentifier, assetEntry);
-            ProcessExternalCalibrationProperties(ref assetProperties, assetIdentifier, assetEntry);
+            var assetIdentifier = GetAssetIdentifier(assetBuilder);
+            ProcessAssetGeneralProperties(ref assetProperties, assetBuilder);
+            ProcessLocation(ref assetProperties, locationBuilder, assetIdentifier, assetBuilder);
+            ProcessSelfCalibrationProperties(ref assetProperties, assetIdentifier, assetBuilder);
+            ProcessExternalCalibrationProperties(ref assetProperties, assetIdentifier, assetBuilder);
             if (assetProperties.Any())
             {
                 LogRemainingUnprocessedProperties(assetIdentifier, assetProperties);
             }
 
-            return assetEntry.Build();
+            return assetBuilder.Build();
         }
 
         private static AssetEntry.Builder CreateAssetBuilderWithIdentification(AssetIdentification assetIdentification)
@@ -212,9 +212,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         /// </summary>
         private string GetAssetIdentifier(AssetEntry.Builder assetEntryBuilder)
         {
-            var assetEntry = assetEntryBuilder.Build();
-            var assetIdentifier = assetEntry.AssetIdentifier;
-            return assetIdentifier;
+            return assetEntryBuilder.Build().AssetIdentifier;
         }
 
         private static void ProcessLocation(ref List<Property> assetProperties,
@@ -326,9 +324,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         private CalibrationHistoryEntry CreateCalibrationEntry(CalibrationHistoryEntry.Builder calibrationBuilder,
             string assetIdentifier)
         {
-            CalibrationHistoryEntry calibrationEntry;
             calibrationBuilder.WithAssetIdentifier(assetIdentifier);
-            calibrationEntry = calibrationBuilder.Build();
+            var calibrationEntry = calibrationBuilder.Build();
             if (IsCalibrationDateSet(calibrationEntry) &&
                 CalibrationHistoryEntryHelper.IsRecommendedIntervalAndNextDateForExternalCalibrationValid(
                     calibrationEntry))
@@ -476,9 +473,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         /// name and state. When those three also match the latest stored location, that stored
         /// entry is reused, so a re-report keeps any slot, parent or URI recorded earlier.
         /// </summary>
-        private AssetEntry RevertLocationIfNewLocationWasInfered(AssetEntry assetEntry)
+        private AssetEntry RevertLocationIfNewLocationWasInferred(AssetEntry assetEntry)
         {
-            if (IsAnyNotInferedPropertySet(assetEntry.Location))
+            if (IsAnyNotInferredPropertySet(assetEntry.Location))
             {
                 return assetEntry;
             }
@@ -486,7 +483,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             var latestLocationForAsset = _dataStoreWrapper.LocationHistoryDataStore.GetLatestLocationForAsset(assetEntry.AssetIdentifier);
             // With no stored location, or one whose minion, state or system name differ, the
             // freshly built location is kept as it is.
-            if (latestLocationForAsset != null && AreInferedPropertiesEqual(latestLocationForAsset, assetEntry.Location))
+            if (latestLocationForAsset != null && AreInferredPropertiesEqual(latestLocationForAsset, assetEntry.Location))
             {
                 assetEntry = AssetEntry.CreateBuilder().From(assetEntry).WithLocation(latestLocationForAsset).Build();
             }
@@ -494,14 +491,14 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             return assetEntry;
         }
 
-        private bool IsAnyNotInferedPropertySet(LocationHistoryEntry locationEntry)
+        private bool IsAnyNotInferredPropertySet(LocationHistoryEntry locationEntry)
         {
             // The slot number stays unset unless a parsed LocationSlotNumber changes it. A null
             // parent or resource URI means the report did not carry that key.
             return locationEntry.SlotNumber != LocationHistoryEntry.UnsetSlotNumber || locationEntry.Parent != null || locationEntry.ResourceUri != null;
         }
 
-        private bool AreInferedPropertiesEqual(LocationHistoryEntry location1, LocationHistoryEntry location2)
+        private bool AreInferredPropertiesEqual(LocationHistoryEntry location1, LocationHistoryEntry location2)
         {
             return location1.MinionId == location2.MinionId &&
                    location1.AssetState == location2.AssetState &&
@@ -535,7 +532,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         /// </summary>
         private static bool IsAssetNotDiscovered(AssetEntry assetEntry)
         {
-            return !(assetEntry.AssetClass == AssetClassEntry.Discovered);
+            return assetEntry.AssetClass != AssetClassEntry.Discovered;
         }
     }
 }

@@ -27,10 +27,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         protected bool AnyNewAssetsAdded(Minion minion)
         {
             // The minion must not be null here, because its Id is read directly.
-            var datastoreassetids = GetAssetIdentifiersFromDataStore(minion.Id);
+            var dataStoreAssetIds = GetAssetIdentifiersFromDataStore(minion.Id);
             // True if the minion reports any asset identifier not yet stored for it. Stored assets
             // missing from the minion do not count.
-            return GetPresentAssetIdentifiersFromMinion(minion).Except(datastoreassetids).Any();
+            return GetPresentAssetIdentifiersFromMinion(minion).Except(dataStoreAssetIds).Any();
         }
     }
 }

@@ -222,8 +222,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         {
             dataStoreWrapper.LocationHistoryDataStore.Insert(newLocation);
 
-            var singleAssetFilter = UpdatableAssetPropertyHelper.CreateSingleAssetUpdate(UpdatableAssetProperty.Location, newLocation);
-            dataStoreWrapper.AssetDataStore.UpdateAssetProperties(identifier, singleAssetFilter);
+            var propertiesToUpdate = UpdatableAssetPropertyHelper.CreateSingleAssetUpdate(UpdatableAssetProperty.Location, newLocation);
+            dataStoreWrapper.AssetDataStore.UpdateAssetProperties(identifier, propertiesToUpdate);
         }
 
         protected void ProcessGrainsUpdates(Minion minion)
@@ -303,8 +303,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
 
         private IEnumerable<AssetEntry> GetAssetsInMinionFromDataStore(string minionId)
         {
-            var assetsInMinionFromDataStore = DataStoreWrapper.LocationHistoryDataStore.GetIdentifiersForAllAssetsInMinion(minionId);
-            return DataStoreWrapper.AssetDataStore.GetByIdentifiers(assetsInMinionFromDataStore);
+            var assetIdentifiersInMinion = DataStoreWrapper.LocationHistoryDataStore.GetIdentifiersForAllAssetsInMinion(minionId);
+            return DataStoreWrapper.AssetDataStore.GetByIdentifiers(assetIdentifiersInMinion);
         }
 
         /// <summary>

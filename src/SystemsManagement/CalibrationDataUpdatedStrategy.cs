@@ -133,7 +133,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
 
                 return TryGetAssetIdentifierFromDataStore(assetData, out assetIdentifier);
             }
-            catch (System.InvalidOperationException)
+            catch (InvalidOperationException)
             {
                 assetIdentifier = string.Empty;
                 return false;

@@ -29,8 +29,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
 
         public override async Task UpdateAsync(string minionId)
         {
-            // Up to 10 attempts separated by a SleepTime of 10000, in whatever unit ActionHelpers
-            // uses. This gives a newly connected system time to report its assets.
+            // Up to 10 attempts separated by a SleepTime of 10000 milliseconds. This gives a newly
+            // connected system time to report its assets.
             var retryPolicy = new JobRetryPolicy()
             {
                 MaxRetryCount = 10,

@@ -246,7 +246,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             {
                 // The timeout is applied to each attempt, and the retry policy decides how many
                 // attempts are made.
-                var smsConfiguration = new NationalInstruments.SystemsManagement.JobOptions { Timeout = 60 };
+                var smsConfiguration = new JobOptions { Timeout = 60 };
                 var populateJobResult = await SmsModule.PopulateOrRefreshAsync(_systemsManager, _minion.Id, jobRequestData, smsConfiguration);
                 if (PopulateJobSucceeded(populateJobResult))
                 {
@@ -254,8 +254,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
                 }
                 else
                 {
-                    // A failed result is only logged and does not throw, so whether this attempt
-                    // is retried depends on how DoActionWithRetries treats a completed action.
+                    // A failed result is only logged and does not throw, so this attempt is not
+                    // retried.
                     TraceLogger.Log(_refreshJobTracePoint, $"Refresh Properties Job Failed for {_minion.Id} with code {populateJobResult.ReturnCode}");
                 }
             }, retryPolicy);

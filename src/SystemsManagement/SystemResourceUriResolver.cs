@@ -40,8 +40,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             // The entries are rebuilt through builders rather than changed in place. The caller's
             // reference is replaced through the ref parameter.
             var updatedLocationEntry = LocationHistoryEntry.CreateBuilder().From(assetEntry.Location).WithResourceUri(SystemResourceUri).Build();
-            var updatedAssetEntryWithSystemResourceUri = AssetEntry.CreateBuilder().From(assetEntry).WithLocation(updatedLocationEntry).Build();
-            assetEntry = updatedAssetEntryWithSystemResourceUri;
+            assetEntry = AssetEntry.CreateBuilder().From(assetEntry).WithLocation(updatedLocationEntry).Build();
         }
     }
 }

@@ -24,7 +24,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         private TracePoint _beaconAssetCalibrationUpdateTracePoint;
         private TracePoint _beaconAssetPropertiesUpdateTracePoint;
         private TracePoint _selfCalibrateCompletedTracePoint;
-        private TracePoint _assetMetadateUpdatedTracePoint;
+        private TracePoint _assetMetadataUpdatedTracePoint;
 
         private System.Collections.Generic.IEnumerable<BaseMinionUpdatedStrategy> _assetUpdateStrategiesList;
         private BaseUpdateStrategy _selfCalibrateJobCompleteUpdateStrategy;
@@ -38,12 +38,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         public static SystemsManagementCommunicator Create(IDataStoreWrapper dataStoreWrapper, ISystemsManager systemsManager,
             IAssetMonitoringManager assetMonitoringManager, ITraceLogger traceLogger)
         {
-            var manager = new SystemsManagementCommunicator(dataStoreWrapper, systemsManager, assetMonitoringManager, traceLogger);
-            InitializeCommumnicator(manager);
-            return manager;
+            var communicator = new SystemsManagementCommunicator(dataStoreWrapper, systemsManager, assetMonitoringManager, traceLogger);
+            InitializeCommunicator(communicator);
+            return communicator;
         }
 
-        private static void InitializeCommumnicator(SystemsManagementCommunicator communicator)
+        private static void InitializeCommunicator(SystemsManagementCommunicator communicator)
         {
             // InitializeAsync is started without waiting, so Create returns before the startup
             // sync finishes. Event handlers can therefore run at the same time as the per-system
@@ -79,7 +79,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             _beaconAssetCalibrationUpdateTracePoint = _traceLogger.MakeTracePoint("ApmBeaconAssetCalibrationUpdate");
             _beaconAssetPropertiesUpdateTracePoint = _traceLogger.MakeTracePoint("ApmAssetPropertiesUpdate");
             _selfCalibrateCompletedTracePoint = _traceLogger.MakeTracePoint("ApmSelfCalibrationJobComplete");
-            _assetMetadateUpdatedTracePoint = _traceLogger.MakeTracePoint("AssetMetadataUpdated");
+            _assetMetadataUpdatedTracePoint = _traceLogger.MakeTracePoint("AssetMetadataUpdated");
         }
 
         private void RegisterAssetUpdateStrategies()
@@ -290,7 +290,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
         {
             try
             {
-                _traceLogger.Log(_assetMetadateUpdatedTracePoint, "Asset metadata update broadcast received for " +
+                _traceLogger.Log(_assetMetadataUpdatedTracePoint, "Asset metadata update broadcast received for " +
                     broadcast.MinionId + "-" + broadcast.ResourceUri);
 
                 _assetMetadataUpdatedStrategy.Update(broadcast);

@@ -117,13 +117,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.SystemsManageme
             {
                 // Unregistered only on explicit Dispose; the class has no finalizer, so a manager
                 // that is never disposed stays subscribed.
-                UnregisterServiceCallback();
+                UnregisterServiceCallbacks();
             }
 
             _disposed = true;
         }
 
-        private void UnregisterServiceCallback()
+        private void UnregisterServiceCallbacks()
         {
             Service.Subscriber.UnregisterCallback(typeof(AssetPerformanceManagementMinionCalibrationUpdatedBroadcast));
             Service.Subscriber.UnregisterCallback(typeof(AssetPerformanceManagementMinionAssetsUpdatedBroadcast));
