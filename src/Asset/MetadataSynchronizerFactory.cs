@@ -12,11 +12,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset
     [PartCreationPolicy(CreationPolicy.Shared)]
     internal class MetadataSynchronizerFactory : IMetadataSynchronizerFactory
     {        
+        private readonly ISaltRunnerFactory _saltRunnerFactory;
         /// <summary>
         /// The exported part is shared, so one factory exists per container, and this field holds
         /// the one synchroniser it gives out.
         /// </summary>
-        private readonly ISaltRunnerFactory _saltRunnerFactory;
         private IMetadataSynchronizer _metadataSynchronizer;
         private readonly object _metadataSynchronizerLock = new object();
 

@@ -66,7 +66,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Availability
         private static Dictionary<string, Dictionary<string, double>> CreateAvailability(IEnumerable<string> systemNames, IEnumerable<TimespanInterval> granularDateIntervals)
         {
             var allSystemNamesIncludingUnknown = GetAllSystemNamesIncludingUnknown(systemNames);
-            var intervalDictionary = GelIntervalDictionaries(granularDateIntervals);
+            var intervalDictionary = GetIntervalDictionary(granularDateIntervals);
 
             var result = new Dictionary<string, Dictionary<string, double>>();
             foreach (var systemName in allSystemNamesIncludingUnknown)
@@ -85,7 +85,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Availability
             return new List<string>(systemNames) { NotPresentInAnySystem };
         }
 
-        private static Dictionary<string, double> GelIntervalDictionaries(IEnumerable<TimespanInterval> granularDateIntervals)
+        private static Dictionary<string, double> GetIntervalDictionary(IEnumerable<TimespanInterval> granularDateIntervals)
         {
             var intervalDictionary = new Dictionary<string, double>();
             foreach (var interval in granularDateIntervals)
@@ -164,11 +164,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Availability
         {
             var numerator = end.Ticks - start.Ticks;
             var denominator = interval.EndDate.Ticks - interval.StartDate.Ticks;
-            const int mutiplier = 100;
+            const int multiplier = 100;
 
             // Multiplying before the division keeps the tick counts as long values until the final
             // division in double.
-            return (numerator * mutiplier) / (double)denominator;
+            return (numerator * multiplier) / (double)denominator;
         }
     }
 }

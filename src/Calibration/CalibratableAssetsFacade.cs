@@ -82,7 +82,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Calibration
                 var currentDate = DateTime.UtcNow;
 
                 // Assets whose calibration is due before now, that is, the overdue count.
-                var calibratableAssetsCount = _dataStoreWrapper.AssetDataStore.GetAssetRequiringCalibrationBeforeDateCount(currentDate);
+                var pastDueAssetsCount = _dataStoreWrapper.AssetDataStore.GetAssetRequiringCalibrationBeforeDateCount(currentDate);
 
                 var daysForApproachingCalibrationDueDate = _servicePolicyFacade.GetDaysForApproachingCalibrationDueDate();
                 var dateForApproachingCalibrationDueDate = currentDate.AddDays(daysForApproachingCalibrationDueDate);
@@ -90,11 +90,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Calibration
                 // "Due soon" is the overdue-by-the-window count minus the overdue-by-now count.
                 // For example, 12 due before now+30 days and 5 due before now gives 7 due soon.
                 var calibrationDueSoonCount = _dataStoreWrapper.AssetDataStore.GetAssetRequiringCalibrationBeforeDateCount(dateForApproachingCalibrationDueDate)
-                    - calibratableAssetsCount;
+                    - pastDueAssetsCount;
 
                 var totalAssetsSupportingCalibrationCount = _dataStoreWrapper.AssetDataStore.GetAssetsSupportingCalibrationCount();
 
-                return new CalibratableAssetsCount(calibrationDueSoonCount, calibratableAssetsCount, totalAssetsSupportingCalibrationCount);
+                return new CalibratableAssetsCount(calibrationDueSoonCount, pastDueAssetsCount, totalAssetsSupportingCalibrationCount);
             }
             catch (Exception e)
             {
@@ -322,7 +322,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Calibration
             // receives one OperationException per rejected id.
             if (invalidCalibrationIdsForAsset.Any())
             {
-                ThrowAggreagateExceptionForInvalidCalibrationIds(invalidCalibrationIdsForAsset);
+                ThrowAggregateExceptionForInvalidCalibrationIds(invalidCalibrationIdsForAsset);
             }
         }
 
@@ -350,7 +350,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Calibration
             return calibrationIds.Except(calibrationHistoryRecordIds);
         }
 
-        private void ThrowAggreagateExceptionForInvalidCalibrationIds(IEnumerable<string> invalidCalibrationIdsForAsset)
+        private void ThrowAggregateExceptionForInvalidCalibrationIds(IEnumerable<string> invalidCalibrationIdsForAsset)
         {
             var exceptionList = new List<Exception>();
             foreach (var calibrationId in invalidCalibrationIdsForAsset)

@@ -335,7 +335,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model
             {
                 // The calibration status is computed once at mapping time. It does not change
                 // later as the clock moves toward the due date.
-                var assetModel = new AssetModel
+                return new AssetModel
                 {
                     Id = source.AssetIdentifier,
                     SerialNumber = source.SerialNumber,
@@ -360,8 +360,6 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model
                     Keywords = source.Keywords,
                     Properties = source.Properties
                 };
-
-                return assetModel;
             }
 
             private IEnumerable<TemperatureSensor> MapTemperatureSensors(AssetEntry source)
@@ -383,7 +381,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model
             {
                 var externalCalibrationRecord = source.ExternalCalibration;
 
-                return externalCalibrationRecord != null ? ExternalCalibrationModel.CreateMapper().MapTo(externalCalibrationRecord) : null;;
+                return externalCalibrationRecord != null ? ExternalCalibrationModel.CreateMapper().MapTo(externalCalibrationRecord) : null;
             }
 
             /// <summary>
@@ -433,9 +431,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Asset.Model
             private bool IsCalibrationOk(CalibrationHistoryEntry lastExternalCalibration)
             {
                 var nextRecommendedDate = lastExternalCalibration.NextRecommendedDate;
-                var diffForApproachingCalibration = nextRecommendedDate.AddDays(0 - _daysUntilCalibrationDueDate);
+                var approachingCalibrationStartDate = nextRecommendedDate.AddDays(-_daysUntilCalibrationDueDate);
 
-                return DateTime.UtcNow < diffForApproachingCalibration;
+                return DateTime.UtcNow < approachingCalibrationStartDate;
             }
         }
     }

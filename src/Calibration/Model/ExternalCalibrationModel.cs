@@ -267,8 +267,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Calibration.Mod
             {
                 // This is lazy, like the read mapper: sensors are converted when the entry
                 // enumerates them, so later changes to the source sequence show up there.
-                var loopData = sourceTemperatureSensors.Select(TemperatureSensor.CreateEntryMapper().MapTo);
-                return loopData;
+                return sourceTemperatureSensors.Select(TemperatureSensor.CreateEntryMapper().MapTo);
             }
         }
     }

@@ -83,10 +83,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Policies.Model
 
         private class ServicePolicyEntryMapper : IModelMapper<ServicePolicy, ServicePolicyEntry>
         {
-            public ServicePolicyEntry MapTo(ServicePolicy servicePolicyEntry)
+            public ServicePolicyEntry MapTo(ServicePolicy servicePolicy)
             {
                 return new ServicePolicyEntry(
-                    CalibrationPolicy.CreateCalibrationPolicyEntryMapper().MapTo(servicePolicyEntry.CalibrationPolicy)
+                    CalibrationPolicy.CreateCalibrationPolicyEntryMapper().MapTo(servicePolicy.CalibrationPolicy)
                 );
             }
         }
