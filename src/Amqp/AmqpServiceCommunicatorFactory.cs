@@ -14,15 +14,15 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Amqp
         /// <summary>
         /// Factory method to create an appropriate AmqpServiceCommunicator.
         /// </summary>
-        /// <param name="messageCommunicatorWrapper">The wrapper around the message service disassembled into its subscribers.</param>
+        /// <param name="messageCommunicationWrapper">The wrapper around the message service disassembled into its subscribers.</param>
         /// <returns>The AmqpServiceCommunicator</returns>
-        public IAmqpServiceCommunicator CreateAmqpCommunicator(IMessageCommunicationWrapper messageCommunicatorWrapper)
+        public IAmqpServiceCommunicator CreateAmqpCommunicator(IMessageCommunicationWrapper messageCommunicationWrapper)
         {
             // Each call builds a new communicator from the wrapper's parts, even though this
             // factory itself is a shared MEF export. The wrapper must carry the message service
             // because the communicator needs it alongside both subscribers.
             return new AmqpServiceCommunicator(
-                messageCommunicatorWrapper.WorkSubscriber, messageCommunicatorWrapper.InstanceSubscriber, messageCommunicatorWrapper.MessageService);
+                messageCommunicationWrapper.WorkSubscriber, messageCommunicationWrapper.InstanceSubscriber, messageCommunicationWrapper.MessageService);
         }
     }
 }

@@ -10,8 +10,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Amqp
         /// <summary>
         /// Creates an AMQP service communicator.
         /// </summary>
-        /// <param name="messageCommunicatorWrapper">The wrapper around the message service disassembled into its subscribers.</param>
+        /// <param name="messageCommunicationWrapper">The wrapper around the message service disassembled into its subscribers.</param>
         /// <returns>The AMQP service communicator.</returns>
-        IAmqpServiceCommunicator CreateAmqpCommunicator(IMessageCommunicationWrapper messageCommunicatorWrapper);
+        IAmqpServiceCommunicator CreateAmqpCommunicator(IMessageCommunicationWrapper messageCommunicationWrapper);
     }
 }

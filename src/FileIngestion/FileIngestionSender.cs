@@ -73,13 +73,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.FileIngestion
 
                 // Metadata must be sent first; its response supplies the id every packet is
                 // addressed to.
-                var sendMetaDataError = SendMetadata(properties, out var response);
-                if (sendMetaDataError != null)
+                var sendMetadataError = SendMetadata(properties, out var response);
+                if (sendMetadataError != null)
                 {
                     // Out parameter must be assigned on every return path.
                     id = string.Empty;
-                    LogSendMetadataError(fileName, properties, sendMetaDataError);
-                    return sendMetaDataError;
+                    LogSendMetadataError(fileName, properties, sendMetadataError);
+                    return sendMetadataError;
                 }
                 LogMessage($"File metadata successfully sent for file {fileName}.");
                 id = response.Id;

@@ -15,9 +15,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
             _messageService = messageService;
         }
 
-        public void PublishHttpResponse(HttpResponse reponseMessage)
+        public void PublishHttpResponse(HttpResponse responseMessage)
         {
-            _messageService.PublishResponse(reponseMessage);
+            _messageService.PublishResponse(responseMessage);
         }
     }
 }

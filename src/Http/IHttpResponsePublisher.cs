@@ -10,7 +10,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
         /// <summary>
         /// Publishes an HTTP response.
         /// </summary>
-        /// <param name="reponseMessage">The reponse message.</param>
-        void PublishHttpResponse(HttpResponse reponseMessage);
+        /// <param name="responseMessage">The response message.</param>
+        void PublishHttpResponse(HttpResponse responseMessage);
     }
 }
