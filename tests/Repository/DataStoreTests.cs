@@ -162,10 +162,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Repositor
             yield return Case("S1,S2,S3", null);
             yield return Case("S1,S3", new QueryAssetsFilter { NameQuery = new FilterQuery<string>("AssetName", "e", QueryOperator.Contains) });
             yield return Case("S3", new QueryAssetsFilter { NameQuery = new FilterQuery<string>("AssetName", "Scope", QueryOperator.DoesNotContain) });
-            yield return Case("S3", new QueryAssetsFilter { SlotNumberQuery = new FilterQuery<int>("SlotNumber", 2, QueryOperator.Unequal) });
-            yield return Case("S2,S3", new QueryAssetsFilter { SupportsSelfCalibrationQuery = new FilterQuery<bool>("SupportsSelfCalibration", true, QueryOperator.Unequal) });
-            yield return Case("S1,S3", new QueryAssetsFilter { LastExternalCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.Date", January, QueryOperator.greaterThanEqualTo) });
-            yield return Case("S2", new QueryAssetsFilter { NextRecommendedCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.NextRecommendedDate", January.AddYears(1), QueryOperator.lessThan) });
+            yield return Case("S3", new QueryAssetsFilter { SlotNumberQuery = new FilterQuery<int>("SlotNumber", 2, QueryOperator.DoesNotEqual) });
+            yield return Case("S2,S3", new QueryAssetsFilter { SupportsSelfCalibrationQuery = new FilterQuery<bool>("SupportsSelfCalibration", true, QueryOperator.DoesNotEqual) });
+            yield return Case("S1,S3", new QueryAssetsFilter { LastExternalCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.Date", January, QueryOperator.GreaterThanOrEqual) });
+            yield return Case("S2", new QueryAssetsFilter { NextRecommendedCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.NextRecommendedDate", January.AddYears(1), QueryOperator.LessThan) });
             yield return Case("S3", new QueryAssetsFilter
             {
                 NameQuery = new FilterQuery<string>("AssetName", "e", QueryOperator.Contains),

@@ -88,18 +88,18 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Tests.Repositor
             yield return Case("S1,S3", new QueryAssetsFilter { NameQuery = new FilterQuery<string>("AssetName", "e", QueryOperator.Contains) });
             // The negated text operators leave out assets whose value is empty.
             yield return Case("S3", new QueryAssetsFilter { NameQuery = new FilterQuery<string>("AssetName", "Scope", QueryOperator.DoesNotContain) });
-            yield return Case("S2", new QueryAssetsFilter { SerialNumberQuery = new FilterQuery<string>("SerialNumber", "S2", QueryOperator.Equal) });
+            yield return Case("S2", new QueryAssetsFilter { SerialNumberQuery = new FilterQuery<string>("SerialNumber", "S2", QueryOperator.Equals) });
             yield return Case("S1,S3", new QueryAssetsFilter { SystemNameQuery = new FilterQuery<string>("SystemName", "SysA", QueryOperator.Equals) });
             yield return Case("S1,S3", new QueryAssetsFilter { VendorNumberQuery = new FilterQuery<long>("VendorNumber", 4243, QueryOperator.Equals) });
             yield return Case("S1,S2", new QueryAssetsFilter { ModelNumberQuery = new FilterQuery<long>("ModelNumber", 0x2000, QueryOperator.LessThan) });
             // The ordering and inequality operators on the slot leave out assets without a slot.
-            yield return Case("S3", new QueryAssetsFilter { SlotNumberQuery = new FilterQuery<int>("SlotNumber", 2, QueryOperator.Unequal) });
+            yield return Case("S3", new QueryAssetsFilter { SlotNumberQuery = new FilterQuery<int>("SlotNumber", 2, QueryOperator.DoesNotEqual) });
             yield return Case("S1", new QueryAssetsFilter { SlotNumberQuery = new FilterQuery<int>("SlotNumber", 3, QueryOperator.LessThan) });
-            yield return Case("S1", new QueryAssetsFilter { SupportsSelfCalibrationQuery = new FilterQuery<bool>("SupportsSelfCalibration", true, QueryOperator.Equal) });
+            yield return Case("S1", new QueryAssetsFilter { SupportsSelfCalibrationQuery = new FilterQuery<bool>("SupportsSelfCalibration", true, QueryOperator.Equals) });
             // An unknown support flag is unequal to any value.
-            yield return Case("S2,S3", new QueryAssetsFilter { SupportsSelfCalibrationQuery = new FilterQuery<bool>("SupportsSelfCalibration", true, QueryOperator.Unequal) });
-            yield return Case("S1,S3", new QueryAssetsFilter { LastExternalCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.Date", new DateTime(2023, 1, 10), QueryOperator.greaterThanEqualTo) });
-            yield return Case("S2", new QueryAssetsFilter { NextRecommendedCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.NextRecommendedDate", new DateTime(2024, 1, 10), QueryOperator.lessThan) });
+            yield return Case("S2,S3", new QueryAssetsFilter { SupportsSelfCalibrationQuery = new FilterQuery<bool>("SupportsSelfCalibration", true, QueryOperator.DoesNotEqual) });
+            yield return Case("S1,S3", new QueryAssetsFilter { LastExternalCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.Date", new DateTime(2023, 1, 10), QueryOperator.GreaterThanOrEqual) });
+            yield return Case("S2", new QueryAssetsFilter { NextRecommendedCalibrationDateQuery = new FilterQuery<DateTime>("ExternalCalibration.NextRecommendedDate", new DateTime(2024, 1, 10), QueryOperator.LessThan) });
             yield return Case("S1,S2", new QueryAssetsFilter { AssetPresenceQuery = new FilterQuery<AssetPresenceStatus>("AssetPresence", AssetPresenceStatus.Present, QueryOperator.Equals) });
             yield return Case("S3", new QueryAssetsFilter
             {

@@ -27,22 +27,22 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         }
 
 		/// <summary>
-		/// True selects active assets through Equal, false selects inactive ones through Unequal.
+		/// True selects active assets through Equals, false selects inactive ones through DoesNotEqual.
 		/// </summary>
-		public AssetWithActiveStateSpecification(bool shouldEqual) : this(shouldEqual ? QueryOperator.Equal : QueryOperator.Unequal) { }
+		public AssetWithActiveStateSpecification(bool shouldEqual) : this(shouldEqual ? QueryOperator.Equals : QueryOperator.DoesNotEqual) { }
 
 		public override Expression<Func<AssetEntry, bool>> ToExpression()
         {
             switch (_queryOperator)
             {
-                case QueryOperator.Equal:
+                case QueryOperator.Equals:
                     return asset =>
                         (asset.Location.AssetState.SystemConnection == ConnectionState.Connected ||
                          asset.Location.AssetState.SystemConnection == ConnectionState.LimitedConnection ||
                          asset.Location.AssetState.SystemConnection == ConnectionState.SecondaryConnection) &&
                         asset.Location.AssetState.AssetPresence == IsPresentStatus.Present;
-                case QueryOperator.Unequal:
-                    // Unequal is the exact negation of the active condition, so it includes assets
+                case QueryOperator.DoesNotEqual:
+                    // DoesNotEqual is the exact negation of the active condition, so it includes assets
                     // that are connected but not present, and present but disconnected.
                     return asset => !( //NOT ACTIVE
                             (asset.Location.AssetState.SystemConnection == ConnectionState.Connected ||
@@ -50,7 +50,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                              asset.Location.AssetState.SystemConnection == ConnectionState.SecondaryConnection) &&
                             asset.Location.AssetState.AssetPresence == IsPresentStatus.Present);
                 default:
-                    // Only Equal and Unequal are supported; other operators throw when the
+                    // Only Equals and DoesNotEqual are supported; other operators throw when the
                     // expression is built.
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());
             }

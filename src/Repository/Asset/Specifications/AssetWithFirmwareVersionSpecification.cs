@@ -46,9 +46,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     // The negative cases first require a non-empty value, so assets with no
                     // firmware version recorded are never returned by a "does not contain" filter.
                     return asset => !string.IsNullOrEmpty(asset.FirmwareVersion) && !asset.FirmwareVersion.Contains(_firmwareVersion);
-                case QueryOperator.Is:
+                case QueryOperator.Equals:
                     return asset => asset.FirmwareVersion.Equals(_firmwareVersion);
-                case QueryOperator.IsNot:
+                case QueryOperator.DoesNotEqual:
                     // Like DoesNotContain, assets whose firmware version is null or empty are
                     // excluded rather than counted as "not equal".
                     return asset => !string.IsNullOrEmpty(asset.FirmwareVersion) && !asset.FirmwareVersion.Equals(_firmwareVersion);

@@ -46,9 +46,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     // The negative cases first require a non-empty value, so assets with no
                     // hardware version recorded are never returned by a "does not contain" filter.
                     return asset => !string.IsNullOrEmpty(asset.HardwareVersion) && !asset.HardwareVersion.Contains(_hardwareVersion);
-                case QueryOperator.Is:
+                case QueryOperator.Equals:
                     return asset => asset.HardwareVersion.Equals(_hardwareVersion);
-                case QueryOperator.IsNot:
+                case QueryOperator.DoesNotEqual:
                     // Like DoesNotContain, assets whose hardware version is null or empty are
                     // excluded rather than counted as "not equal".
                     return asset => !string.IsNullOrEmpty(asset.HardwareVersion) && !asset.HardwareVersion.Equals(_hardwareVersion);

@@ -24,17 +24,17 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         {
             switch (_queryOperator)
             {
-                case QueryOperator.equalTo:
+                case QueryOperator.Equals:
                     return asset => asset.SelfCalibration.CalibrationDate.Equals(_lastSelfCalibrationDate);
-                case QueryOperator.notEqualTo:
+                case QueryOperator.DoesNotEqual:
                     return asset => !asset.SelfCalibration.CalibrationDate.Equals(_lastSelfCalibrationDate);
-                case QueryOperator.greaterThan:
+                case QueryOperator.GreaterThan:
                     return asset => asset.SelfCalibration.CalibrationDate > _lastSelfCalibrationDate;
-                case QueryOperator.greaterThanEqualTo:
+                case QueryOperator.GreaterThanOrEqual:
                     return asset => asset.SelfCalibration.CalibrationDate >= _lastSelfCalibrationDate;
-                case QueryOperator.lessThan:
+                case QueryOperator.LessThan:
                     return asset => asset.SelfCalibration.CalibrationDate < _lastSelfCalibrationDate;
-                case QueryOperator.lessThanEqualTo:
+                case QueryOperator.LessThanOrEqual:
                     return asset => asset.SelfCalibration.CalibrationDate <= _lastSelfCalibrationDate;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

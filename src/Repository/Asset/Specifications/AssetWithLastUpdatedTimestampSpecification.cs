@@ -27,19 +27,19 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             // matching everything.
             switch (_queryOperator)
             {
-                case QueryOperator.equalTo:
+                case QueryOperator.Equals:
                     // Equals needs an exact tick match, so an instant that differs only below the
                     // stored precision does not match.
                     return asset => asset.LastUpdatedDate.Equals(_lastUpdatedTimestamp);
-                case QueryOperator.notEqualTo:
+                case QueryOperator.DoesNotEqual:
                     return asset => !asset.LastUpdatedDate.Equals(_lastUpdatedTimestamp);
-                case QueryOperator.greaterThan:
+                case QueryOperator.GreaterThan:
                     return asset => asset.LastUpdatedDate > _lastUpdatedTimestamp;
-                case QueryOperator.greaterThanEqualTo:
+                case QueryOperator.GreaterThanOrEqual:
                     return asset => asset.LastUpdatedDate >= _lastUpdatedTimestamp;
-                case QueryOperator.lessThan:
+                case QueryOperator.LessThan:
                     return asset => asset.LastUpdatedDate < _lastUpdatedTimestamp;
-                case QueryOperator.lessThanEqualTo:
+                case QueryOperator.LessThanOrEqual:
                     return asset => asset.LastUpdatedDate <= _lastUpdatedTimestamp;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

@@ -27,14 +27,14 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             {
                 case QueryOperator.Contains:
                     return asset => asset.Location.MinionId.Contains(_minionId);
-                case QueryOperator.NotContains:
+                case QueryOperator.DoesNotContain:
                     // An empty or null minion id fails this guard, so those assets are left out of
-                    // NotContains results.
+                    // DoesNotContain results.
                     return asset => !string.IsNullOrEmpty(asset.Location.MinionId) && !asset.Location.MinionId.Contains(_minionId);
                 case QueryOperator.Equals:
                     return asset => asset.Location.MinionId.Equals(_minionId);
-                case QueryOperator.NotEquals:
-                    // The same exclusion applies to NotEquals: only assets with a minion id can be
+                case QueryOperator.DoesNotEqual:
+                    // The same exclusion applies to DoesNotEqual: only assets with a minion id can be
                     // unequal.
                     return asset => !string.IsNullOrEmpty(asset.Location.MinionId) && !asset.Location.MinionId.Equals(_minionId);
                 default:

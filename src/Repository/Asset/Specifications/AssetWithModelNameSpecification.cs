@@ -25,16 +25,16 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         {
             switch (_queryOperator)
             {
-                case QueryOperator.contains:
+                case QueryOperator.Contains:
                     return asset => asset.ModelName.Contains(_modelName);
-                case QueryOperator.doesNotContain:
+                case QueryOperator.DoesNotContain:
                     // Records with a null or empty model name are left out of the negative
                     // operators, so they match neither contains nor excludes.
                     return asset => !string.IsNullOrEmpty(asset.ModelName) && !asset.ModelName.Contains(_modelName);
-                case QueryOperator.equalTo:
+                case QueryOperator.Equals:
                     return asset => asset.ModelName.Equals(_modelName);
-                case QueryOperator.notEqualTo:
-                    // As with doesNotContain, an empty or missing name never counts as differing.
+                case QueryOperator.DoesNotEqual:
+                    // As with DoesNotContain, an empty or missing name never counts as differing.
                     return asset => !string.IsNullOrEmpty(asset.ModelName) && !asset.ModelName.Equals(_modelName);
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

@@ -36,9 +36,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     return asset => asset.ModelNumber < _modelNumber;
                 case QueryOperator.GreaterThan:
                     return asset => asset.ModelNumber > _modelNumber;
-                case QueryOperator.LessThanEquals:
+                case QueryOperator.LessThanOrEqual:
                     return asset => asset.ModelNumber <= _modelNumber;
-                case QueryOperator.GreaterThanEquals:
+                case QueryOperator.GreaterThanOrEqual:
                     return asset => asset.ModelNumber >= _modelNumber;
                 default:
                     // Contains and DoesNotContain are not meaningful for a numeric model number,

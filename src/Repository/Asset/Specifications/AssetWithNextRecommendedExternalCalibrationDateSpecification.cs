@@ -24,17 +24,17 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         {
             switch (_queryOperator)
             {
-                case QueryOperator.equalTo:
+                case QueryOperator.Equals:
                     return asset => asset.ExternalCalibration.NextRecommendedDate.Equals(_nextRecommendedCalibrationDate);
-                case QueryOperator.notEqualTo:
+                case QueryOperator.DoesNotEqual:
                     return asset => !asset.ExternalCalibration.NextRecommendedDate.Equals(_nextRecommendedCalibrationDate);
-                case QueryOperator.greaterThan:
+                case QueryOperator.GreaterThan:
                     return asset => asset.ExternalCalibration.NextRecommendedDate > _nextRecommendedCalibrationDate;
-                case QueryOperator.greaterThanEqualTo:
+                case QueryOperator.GreaterThanOrEqual:
                     return asset => asset.ExternalCalibration.NextRecommendedDate >= _nextRecommendedCalibrationDate;
-                case QueryOperator.lessThan:
+                case QueryOperator.LessThan:
                     return asset => asset.ExternalCalibration.NextRecommendedDate < _nextRecommendedCalibrationDate;
-                case QueryOperator.lessThanEqualTo:
+                case QueryOperator.LessThanOrEqual:
                     return asset => asset.ExternalCalibration.NextRecommendedDate <= _nextRecommendedCalibrationDate;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

@@ -29,12 +29,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     return asset => asset.SerialNumber.Contains(_serialNumber);
                 case QueryOperator.DoesNotContain:
                     // The negated operators also require a non-empty serial number, so assets with
-                    // no serial number never match DoesNotContain or Unequal even though they
+                    // no serial number never match DoesNotContain or DoesNotEqual even though they
                     // would pass the plain negation.
                     return asset => !string.IsNullOrEmpty(asset.SerialNumber) && !asset.SerialNumber.Contains(_serialNumber);
-                case QueryOperator.Equal:
+                case QueryOperator.Equals:
                     return asset => asset.SerialNumber == _serialNumber;
-                case QueryOperator.Unequal:
+                case QueryOperator.DoesNotEqual:
                     return asset => !string.IsNullOrEmpty(asset.SerialNumber) && asset.SerialNumber != _serialNumber;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

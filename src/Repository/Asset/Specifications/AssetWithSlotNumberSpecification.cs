@@ -8,8 +8,8 @@ using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManageme
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Specifications
 {
     /// <summary>
-    /// A slot number of -1 is excluded from every operator except Equal, so Unequal 3 or LessThan 5
-    /// never returns an asset with slot -1, while Equal -1 still finds them.
+    /// A slot number of -1 is excluded from every operator except Equals, so DoesNotEqual 3 or
+    /// LessThan 5 never returns an asset with slot -1, while Equals -1 still finds them.
     /// </summary>
     internal class AssetWithSlotNumberSpecification : Specification<AssetEntry>
     {
@@ -26,9 +26,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         {
             switch (_queryOperator)
             {
-                case QueryOperator.Equal:
+                case QueryOperator.Equals:
                     return asset => asset.Location.SlotNumber.Equals(_slotNumber);
-                case QueryOperator.Unequal:
+                case QueryOperator.DoesNotEqual:
                     return asset => asset.Location.SlotNumber != LocationHistoryEntry.UnsetSlotNumber && !asset.Location.SlotNumber.Equals(_slotNumber);
                 case QueryOperator.GreaterThan:
                     return asset => asset.Location.SlotNumber != LocationHistoryEntry.UnsetSlotNumber && asset.Location.SlotNumber > _slotNumber;

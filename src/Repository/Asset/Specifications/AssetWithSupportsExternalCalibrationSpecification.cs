@@ -24,13 +24,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         {
             switch (_queryOperator)
             {
-                case QueryOperator.Equal:
+                case QueryOperator.Equals:
                     return asset =>
                         asset.SupportsExternalCalibration.HasValue &&
                         asset.SupportsExternalCalibration.Value == _supportsExternalCalibration;
-                // Unequal also matches assets with no value, so Equal and Unequal together cover
-                // every asset; for example Unequal false returns both true and unset.
-                case QueryOperator.Unequal:
+                // DoesNotEqual also matches assets with no value, so Equals and DoesNotEqual
+                // together cover every asset; for example DoesNotEqual false returns both true and unset.
+                case QueryOperator.DoesNotEqual:
                     return asset =>
                         !asset.SupportsExternalCalibration.HasValue ||
                         asset.SupportsExternalCalibration.Value != _supportsExternalCalibration;

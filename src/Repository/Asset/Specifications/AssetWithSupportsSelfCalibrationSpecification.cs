@@ -24,13 +24,13 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         {
             switch (_queryOperator)
             {
-                case QueryOperator.Equal:
+                case QueryOperator.Equals:
                     return asset =>
                         asset.SupportsSelfCalibration.HasValue &&
                         asset.SupportsSelfCalibration.Value == _supportsSelfCalibration;
-                // Unequal also matches assets with no value, so Equal and Unequal together cover
-                // every asset; for example Unequal true returns both false and unset.
-                case QueryOperator.Unequal:
+                // DoesNotEqual also matches assets with no value, so Equals and DoesNotEqual
+                // together cover every asset; for example DoesNotEqual true returns both false and unset.
+                case QueryOperator.DoesNotEqual:
                     return asset =>
                         !asset.SupportsSelfCalibration.HasValue ||
                         asset.SupportsSelfCalibration.Value != _supportsSelfCalibration;

@@ -7,7 +7,7 @@ using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManageme
 namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Specifications
 {
     /// <summary>
-    /// Compares an asset's connection state with one value; only Equal and Unequal are supported
+    /// Compares an asset's connection state with one value; only Equals and DoesNotEqual are supported
     /// and any other operator throws when the expression is built.
     /// </summary>
     internal class AssetWithSystemConnectionSpecification : Specification<AssetEntry>
@@ -25,11 +25,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
         {
             switch (_queryOperator)
             {
-                case QueryOperator.Equal:
+                case QueryOperator.Equals:
                     return asset => (int)asset.Location.AssetState.SystemConnection == (int)_systemConnection;
-                case QueryOperator.Unequal:
-                    // Unlike the active-state condition, Unequal here excludes only the one given
-                    // state, so Unequal Connected still matches LimitedConnection.
+                case QueryOperator.DoesNotEqual:
+                    // Unlike the active-state condition, DoesNotEqual here excludes only the one given
+                    // state, so DoesNotEqual Connected still matches LimitedConnection.
                     return asset => (int)asset.Location.AssetState.SystemConnection != (int)_systemConnection;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

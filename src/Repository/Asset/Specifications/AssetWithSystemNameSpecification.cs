@@ -27,14 +27,14 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             {
                 case QueryOperator.Contains:
                     return asset => asset.Location.SystemName.Contains(_systemName);
-                case QueryOperator.NotContains:
+                case QueryOperator.DoesNotContain:
                     // The null-or-empty guard comes first, so an asset with no system name never
-                    // matches NotContains, even though it contains nothing.
+                    // matches DoesNotContain, even though it contains nothing.
                     return asset => !string.IsNullOrEmpty(asset.Location.SystemName) && !asset.Location.SystemName.Contains(_systemName);
                 case QueryOperator.Equals:
                     return asset => asset.Location.SystemName.Equals(_systemName);
-                case QueryOperator.NotEquals:
-                    // As with NotContains, an asset without a system name is excluded here instead
+                case QueryOperator.DoesNotEqual:
+                    // As with DoesNotContain, an asset without a system name is excluded here instead
                     // of counting as unequal.
                     return asset => !string.IsNullOrEmpty(asset.Location.SystemName) && !asset.Location.SystemName.Equals(_systemName);
                 default:

@@ -27,15 +27,15 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             {
                 case QueryOperator.Contains:
                     return asset => asset.VendorName.Contains(_vendorName);
-                case QueryOperator.NotContains:
-                    // An asset with a null or empty vendor name is left out of NotContains results
+                case QueryOperator.DoesNotContain:
+                    // An asset with a null or empty vendor name is left out of DoesNotContain results
                     // instead of being treated as not containing the value.
                     return asset => !string.IsNullOrEmpty(asset.VendorName) && !asset.VendorName.Contains(_vendorName);
                 case QueryOperator.Equals:
                     return asset => asset.VendorName == _vendorName;
-                case QueryOperator.NotEquals:
-                    // The same guard as NotContains: assets without a vendor name never satisfy
-                    // NotEquals.
+                case QueryOperator.DoesNotEqual:
+                    // The same guard as DoesNotContain: assets without a vendor name never satisfy
+                    // DoesNotEqual.
                     return asset => !string.IsNullOrEmpty(asset.VendorName) && asset.VendorName != _vendorName;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

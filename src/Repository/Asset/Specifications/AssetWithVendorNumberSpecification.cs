@@ -8,7 +8,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
 {
     /// <summary>
     /// Builds a filter on vendor number. It supports equality and ordering operators but not
-    /// Contains or NotContains, which fall to the default case and throw.
+    /// Contains or DoesNotContain, which fall to the default case and throw.
     /// </summary>
     class AssetWithVendorNumberSpecification : Specification<AssetEntry>
     {
@@ -29,17 +29,17 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
                     // The long value is cast to uint for equality. A value outside the uint range
                     // wraps, so for example -1 compares as 4294967295.
                     return asset => asset.VendorNumber.Equals((uint)_vendorNumber);
-                case QueryOperator.NotEquals:
+                case QueryOperator.DoesNotEqual:
                     return asset => !asset.VendorNumber.Equals((uint)_vendorNumber);
                 case QueryOperator.GreaterThan:
                     // The ordering comparisons use the long value without the uint cast, so a
                     // negative value makes every asset greater.
                     return asset => asset.VendorNumber > _vendorNumber;
-                case QueryOperator.GreaterThanOrEquals:
+                case QueryOperator.GreaterThanOrEqual:
                     return asset => asset.VendorNumber >= _vendorNumber;
                 case QueryOperator.LessThan:
                     return asset => asset.VendorNumber < _vendorNumber;
-                case QueryOperator.LessThanOrEquals:
+                case QueryOperator.LessThanOrEqual:
                     return asset => asset.VendorNumber <= _vendorNumber;
                 default:
                     throw new ArgumentOutOfRangeException(_queryOperator.ToString());

@@ -27,14 +27,14 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asse
             {
                 case QueryOperator.Contains:
                     return asset => asset.VisaResourceName.Contains(_visaResourceName);
-                case QueryOperator.NotContains:
-                    // Assets with a null or empty VISA resource name are excluded from NotContains
+                case QueryOperator.DoesNotContain:
+                    // Assets with a null or empty VISA resource name are excluded from DoesNotContain
                     // instead of matching it.
                     return asset => !string.IsNullOrEmpty(asset.VisaResourceName) && !asset.VisaResourceName.Contains(_visaResourceName);
                 case QueryOperator.Equals:
                     return asset => asset.VisaResourceName.Equals(_visaResourceName);
-                case QueryOperator.NotEquals:
-                    // The guard applies to NotEquals as well, so only assets that have a name can
+                case QueryOperator.DoesNotEqual:
+                    // The guard applies to DoesNotEqual as well, so only assets that have a name can
                     // be reported as different.
                     return asset => !string.IsNullOrEmpty(asset.VisaResourceName) && !asset.VisaResourceName.Equals(_visaResourceName);
                 default:
