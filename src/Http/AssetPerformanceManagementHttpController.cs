@@ -603,7 +603,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
         /// </summary>
         private HttpError GetHttpErrorFromErrorModel(ErrorModel errorModel)
         {
-            return errorModel == null ? null : CreateHttpErrorsFromErrorModels(errorModel);
+            return errorModel == null ? null : CreateHttpErrorFromErrorModel(errorModel);
         }
 
         /// <summary>
@@ -611,7 +611,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
         /// tree has the same shape as the model. Args and InnerErrors are enumerated without a null
         /// check.
         /// </summary>
-        private HttpError CreateHttpErrorsFromErrorModels(ErrorModel errorModel)
+        private HttpError CreateHttpErrorFromErrorModel(ErrorModel errorModel)
         {
             var errorName = errorModel.ErrorCode.ToString();
             // Error codes without a numeric code are reported as -1.
@@ -636,7 +636,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Http
             var innerErrors = new List<HttpError>();
             foreach (var errorModelInnerError in errorModel.InnerErrors)
             {
-                var innerError = CreateHttpErrorsFromErrorModels(errorModelInnerError);
+                var innerError = CreateHttpErrorFromErrorModel(errorModelInnerError);
                 innerErrors.Add(innerError);
             }
 
