@@ -76,7 +76,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagement.Core
         /// Prefers the C Series module model code and falls back to the generic model number only
         /// when that code reads as zero.
         /// </summary>
-        public static uint GetModelNumberOrDefault(IReadOnlyPropertyBag assetBag, uint defaultValue)
+        public static uint GetModelNumberOrDefault(this IReadOnlyPropertyBag assetBag, uint defaultValue = 0)
         {
             var moduleModelCode = assetBag.GetPropertyOrDefault(CSeriesModuleModelCode, 0u);
             // Zero means the module code is absent or unset.

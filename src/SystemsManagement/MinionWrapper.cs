@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using NationalInstruments.MessageBus;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Core;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset;
 using NationalInstruments.Skyline.AssetPerformanceManagement.Repository.Asset.Model;

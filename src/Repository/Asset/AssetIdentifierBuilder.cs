@@ -1,5 +1,4 @@
 using NationalInstruments.Skyline.AssetPerformanceManagement.Core;
-using NationalInstruments.MessageBus;
 using NationalInstruments.SystemApi;
 using System;
 using System.Globalization;
